@@ -1,0 +1,33 @@
+using System.IO;
+
+namespace LordaTra
+{
+    // Class that Reads and Writes the Unencrypted Path of the Last Used Device Configuration File
+    public static class PersistentStorageFile
+    {
+        // File Which Contains the Most Recent File Opened for Use at Startup to Avoid Network Share Latency
+        private const string storagePathFile = "c:\\Fenteria Wireless\\ps4cu";
+
+        // Read in a the Path & Filename of the Last Used PWG File
+        // NOTE: This routine Returns an Empty String if File Not Found or Stream is Empty (i.e. Blank)
+        public static string GetLastPWG()
+        {
+            // Check if File Exists First
+            if (File.Exists(storagePathFile))
+            {
+                string path = File.ReadAllText(storagePathFile);
+                return path;
+            }
+            
+            // If Doesnt Exist, Return Empty String
+            return "";
+        }
+
+        // Stores the Path & Filename of the Last Used PWG File
+        public static void SaveLastPWG(string PWGpathFile)
+        {
+            File.WriteAllText(storagePathFile, PWGpathFile);
+        }
+
+    }
+}
