@@ -26,6 +26,8 @@ namespace LordaTra
         // Stores the Path & Filename of the Last Used PWG File
         public static void SaveLastPWG(string PWGpathFile)
         {
+            // The folder may not exist yet on a new computer
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(storagePathFile)));
             File.WriteAllText(storagePathFile, PWGpathFile);
         }
 
