@@ -72,8 +72,8 @@ namespace LordaTra
                 // Parse the File
                 //
                 WriteConfig xtw = new WriteConfig();
-                XMLError status = xtw.ParseWriteConfigXML(decryptedText);
-                if (status == XMLError.OK)
+                XmlParseResultType status = xtw.ParseWriteConfigXML(decryptedText);
+                if (status == XmlParseResultType.Success)
                 {
                     return false;
                 }

@@ -352,15 +352,18 @@ namespace LordaTra
 
             BackwardsCompatibilityCheck();
             OneVueAMPmodeSwitch(OperatingMode.AMPmode);
+            // The profile list now maps to other stored profiles, so show the ones selected now.
+            LoadWirelessProfileIntoBoxes();
+            LoadWiredProfileIntoBoxes();
         }
         private void OneVueAMPmodeSwitch(OperatingMode mode)
         {
             MustangDevice.ReportMethodEntry();
             operatingMode = mode;
 
-            if (mode == OperatingMode.AMPmode) // Normal AMP mode
+            if (mode == OperatingMode.WriteConfigToDevice) // OneVue mode
             {
-                // Clock families never show the change-to-AMP button in AMP mode. Collapsed also
+                // Clock families never show the change-to-AMP button in OneVue mode. Collapsed also
                 // frees its layout space.
                 if ((MustangDevice.currentMustangFamily == MustangDevice.Family.ClockGeneric)
                     || (MustangDevice.currentMustangFamily == MustangDevice.Family.ClockAnalog)
@@ -389,15 +392,15 @@ namespace LordaTra
                 ((ComboBoxItem)comboBoxWirelessProfileNumber.Items[2]).Content = "Wireless: Migration";
                 ((ComboBoxItem)comboBoxWiredProfileNumber.Items[0]).Content = "Wired: Primary";
                 ((ComboBoxItem)comboBoxWiredProfileNumber.Items[1]).Content = "Wired: Migration";
-                // In AMP mode the profile fields stay locked until the user chooses to edit a
+                // In OneVue mode the profile fields stay locked until the user chooses to edit a
                 // profile.
                 wirelessProfileContents.IsEnabled = false;
                 wiredProfileContents.IsEnabled = false;
             }
             else
             {
-                // Leaving AMP mode clears the account key and every profile name and ID, and marks
-                // the configuration viewable.
+                // Normal AMP mode. Leaving OneVue clears the account key and every profile name
+                // and ID, and marks the configuration viewable.
                 accountKey = "";
                 configViewable = true;
                 for (int i = 0; i < wirelessTabContent.Length; i++)
@@ -483,7 +486,7 @@ namespace LordaTra
                 labelWirelessProfileNameCaption.Visibility = Visibility.Hidden;
                 labelWirelessProfileName.Visibility = Visibility.Hidden;
                 buttonEditWirelessProfile.Visibility = Visibility.Hidden;
-                // Unlocks the profile fields that OneVueAMPmodeSwitch locks in AMP mode.
+                // Unlocks the profile fields that OneVueAMPmodeSwitch locks in OneVue mode.
                 wirelessProfileContents.IsEnabled = true;
             }
         }
@@ -585,7 +588,7 @@ namespace LordaTra
             MustangDevice.communicationLog = (TextBox)sender;
 
             MustangDevice.ReportMethodEntry();
-            MustangDevice.communicationLog.Text += "Communications log was Ended at " + DateTime.Now.ToString() + ".\n";
+            MustangDevice.communicationLog.Text += "Communications log was started at " + DateTime.Now.ToString() + ".\n";
         }
         #endregion
         private void Button_Toolbar_NewAnalogClock_Click(object sender, RoutedEventArgs e)

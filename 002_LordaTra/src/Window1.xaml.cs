@@ -23,22 +23,196 @@ namespace LordaTra
             if (!ConnectIfNeeded()) { return; }
             textBoxCommunicationLog.Text += "Current XML protocol version = " + MustangDevice.currentXmlProtocolVersion + "\n";
             textBoxCommunicationLog.Text += "Loaded XML protocol version = " + MustangDevice.loadedConfigurationXmlProtocolVersion + "\n";
-            // A device on protocol "1" cannot take these settings. The write is abandoned only
-            // when the configuration is viewable; the user is offered the AMP alternative in that
-            // case.
+            // A device on protocol "1" cannot take these settings, so the write is abandoned. The
+            // user is offered the AMP alternative only when the configuration is viewable.
             if ((operatingMode == OperatingMode.WriteConfigToDevice) && ("1" == MustangDevice.currentXmlProtocolVersion))
             {
                 string msg = "The device uses an older data format that is incompatible with OneVue-related settings.\n\nTo configure the device with these OneVue settings, you must first upgrade the device's firmware.";
                 if (configViewable == true)
                 {
                     msg += "\n\nOr, you can use most of these settings with an AMP server instead (click 'Change To AMP' and then correct any invalid settings).";
-                    MessageBox.Show(msg, "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    return;
                 }
+                MessageBox.Show(msg, "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
             }
             // The port is opened only after the connection check and version gate have passed.
             // Every exit below closes it again.
             COMPort.OpenSerialPort(COMPort.activeComPort);
+            WriteConfig xml = CreateWriteConfigFromScreen();
+            string xmlString = xml.CreateWriteConfigXML();
+            try
+            {
+                // The XML is re-serialized only to format it for the log and the packets. If
+                // parsing fails, the unformatted string is still sent.
+                xmlString = XElement.Parse(xmlString).ToString();
+            }
+            catch (XmlException e1)
+            {
+                textBoxCommunicationLog.Text += "Problem with formating text in Request Pane: " + e1;
+            }
+            textBoxCommunicationLog.Text += "Attempting to send the following data to the device:\n";
+            // '!' is the type code of a write-configuration request. The success reply uses the
+            // same character.
+            string content = '!'.ToString() + xmlString;
+            // Prefix the frame with its total length as hex. The count includes the 6 length
+            // characters themselves, so a 100-character body gives a declared length of 106. The
+            // reply parser reads this field back as the first 6 characters.
+            content = (6 + content.Length).ToHex() + content;
+            List<string> packetArray = NullL2Transport.CreatePackets(content);
+            // The whole window is disabled during the transfer. Both the no-ack path and the final
+            // path re-enable it and hide the progress bars.
+            gridWholeWindow.IsEnabled = false;
+            labelProgressBar1.Content = "Sending data to device...";
+            this.labelProgressBar3.Content = this.labelProgressBar1.Content;
+            labelProgressBar1.Visibility = Visibility.Visible;
+            labelProgressBar3.Visibility = Visibility.Visible;
+            progressBar1.Value = 0;
+            progressBar3.Value = 0;
+            progressBar1.Visibility = Visibility.Visible;
+            progressBar3.Visibility = Visibility.Visible;
+            int i = 1;
+            string resonse = "";
+            int timesDataReadReady = 0;
+            foreach (string data in packetArray)
+            {
+                // Skip the 4-character transport header so the log shows only payload text.
+                textBoxCommunicationLog.Text += data.ToString().Substring(4);
+                COMPort.SendSerialPort(data);
+                // Progress is the share of packets sent so far. For example, with 8 packets the
+                // bar steps 12, 25, 37 and so on up to 100.
+                progressBar1.Value = (i++ * 100) / packetArray.Count;
+                this.progressBar3.Value = progressBar1.Value;
+                // The short pause runs through ExecuteWait, so the window keeps repainting while
+                // the device handles the packet.
+                Wait(10);
+                bool ackReady = false;
+                timesDataReadReady = 0;
+                while ((!ackReady) && (timesDataReadReady < 4))
+                {
+                    try
+                    {
+                        resonse += COMPort.ReadSerialPort();
+                        // The device acks each packet with a leading '|'. Reading continues until
+                        // that character arrives or four reads time out.
+                        ackReady = (resonse.Length >= 1) && (resonse.ElementAt(0).Equals('|'));
+                        if (ackReady)
+                        {
+                            // Only the ack character is removed. Any text after it is already part
+                            // of the device's reply and stays buffered for the reply loop below.
+                            resonse = resonse.Substring(1);
+                        }
+                    }
+                    catch (System.TimeoutException)
+                    {
+                        timesDataReadReady ++;
+                    }
+                }
+                if (!ackReady)
+                {
+                    // If any packet goes unacknowledged, the rest are not sent. The port is closed
+                    // and the UI is restored before reporting.
+                    COMPort.CloseSerialPort();
+                    labelProgressBar1.Visibility = Visibility.Hidden;
+                    labelProgressBar3.Visibility = Visibility.Hidden;
+                    progressBar1.Visibility = Visibility.Hidden;
+                    progressBar3.Visibility = Visibility.Hidden;
+                    gridWholeWindow.IsEnabled = true;
+                    textBoxCommunicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
+                    GUIstatusBar.Content = "Device failed to respond.";
+                    MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
+            }
+            bool okReceived = false;
+            bool failReceived = false;
+            string message = "";
+            int timesReceived = 0;
+            bool messageReady = false;
+            // Because timesReceived * 4 < 4 only holds while timesReceived is 0, a single round
+            // with no complete packet ends the wait for a reply.
+            while (!(okReceived | failReceived) && timesReceived * 4 < 4)
+            {
+                timesDataReadReady = 0;
+                // A false result from ValidateNullL2TransportLayer is taken to mean a whole packet
+                // is buffered. Bytes left over after the last ack may already hold one, so they
+                // are checked before reading again.
+                messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                while (!messageReady && timesDataReadReady < 10)
+                {
+                    try
+                    {
+                        resonse += COMPort.ReadSerialPort();
+                        messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                    }
+                    catch (System.TimeoutException)
+                    {
+                        timesDataReadReady ++;
+                    }
+                }
+                if (messageReady)
+                {
+                    // Byte 124 is '|', the same character the device sends as its ack. Each
+                    // received packet is acknowledged this way so the device sends the next one.
+                    COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
+                    // Each received packet is a 4-character transport header plus 59 payload
+                    // characters, 63 in all. Only the payload is appended to the reassembled
+                    // message.
+                    message += resonse.Substring(4, 59);
+                    // Anything beyond the 63 characters just consumed belongs to the next packet,
+                    // so it is kept instead of being dropped.
+                    if (resonse.Length > 63)
+                    {
+                        resonse = resonse.Substring(63);
+                    }
+                    else
+                    {
+                        resonse = "";
+                    }
+                    // A reply is complete once the text holds at least the length declared in its
+                    // first 6 hex characters. The character at index 6 is the type: '!' means the
+                    // write succeeded and '1' means it failed. Any other type keeps the loop
+                    // reading.
+                    okReceived = ((message.ElementAt(6).Equals('!')) && (message.Length >= message.Substring(0, 6).FromHex()));
+                    failReceived = ((message.ElementAt(6).Equals('1')) && (message.Length >= message.Substring(0, 6).FromHex()));
+                    if ((okReceived) || (failReceived))
+                    {
+                        // Trim to the declared length so padding from the last packet is dropped.
+                        message = message.Substring(0, (int)message.Substring(0, 6).FromHex());
+                    }
+                }
+                else
+                {
+                    timesReceived ++;
+                }
+            }
+            COMPort.CloseSerialPort();
+            labelProgressBar1.Visibility = Visibility.Hidden;
+            labelProgressBar3.Visibility = Visibility.Hidden;
+            progressBar1.Visibility = Visibility.Hidden;
+            progressBar3.Visibility = Visibility.Hidden;
+            gridWholeWindow.IsEnabled = true;
+            // Success only shows a status message, while failure and no reply also show a message
+            // box.
+            if (okReceived)
+            {
+                textBoxCommunicationLog.Text += "\nThe device reported that configuration was performed successfully.\n";
+                GUIstatusBar.Content = "Configuration written OK.";
+                return;
+            }
+            if (failReceived)
+            {
+                textBoxCommunicationLog.Text += "The device reported that configuration FAILED.\n";
+                GUIstatusBar.Content = "Write configuration failed.";
+                MessageBox.Show("The device reported that configuration FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
+            textBoxCommunicationLog.Text += "\nConfiguration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).\n";
+            GUIstatusBar.Content = "Device failed to respond.";
+            MessageBox.Show("Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
+        }
+
+        private WriteConfig CreateWriteConfigFromScreen()
+        {
             WriteConfig xml = new WriteConfig();
             xml.protocolVersion = MustangDevice.currentXmlProtocolVersion;
             xml.password = Password.GetCurrentPassword();
@@ -332,179 +506,10 @@ namespace LordaTra
                     xml.dateFormat = (radioButtonMdy.IsChecked == true) ? "MDY" : "DMY";
                     xml.timeDateMode = (checkBoxDisplayDateAndTime.IsChecked == true) ? "enabled" : "disabled";
                     xml.timeDateRate = textBoxTimeDisplayPeriod.Text;
-                    xml.displayDayOfTheWeek = (checkBoxShowDayOfWeek.IsEnabled) ? "enabled" : "disabled";
+                    xml.displayDayOfTheWeek = (checkBoxShowDayOfWeek.IsChecked == true) ? "enabled" : "disabled";
                 }
             }
-            string xmlString = xml.CreateWriteConfigXML();
-            try
-            {
-                // The XML is re-serialized only to format it for the log and the packets. If
-                // parsing fails, the unformatted string is still sent.
-                xmlString = XElement.Parse(xmlString).ToString();
-            }
-            catch (XmlException e1)
-            {
-                textBoxCommunicationLog.Text += "Problem with formating text in Request Pane: " + e1;
-            }
-            textBoxCommunicationLog.Text += "Attempting to send the following data to the device:\n";
-            // '!' is the type code of a write-configuration request. The success reply uses the
-            // same character.
-            string content = '!'.ToString() + xmlString;
-            // Prefix the frame with its total length as hex. The count includes the 6 length
-            // characters themselves, so a 100-character body gives a declared length of 106. The
-            // reply parser reads this field back as the first 6 characters.
-            content = (6 + content.Length).ToHex() + content;
-            List<string> packetArray = NullL2Transport.CreatePackets(content);
-            // The whole window is disabled during the transfer. Both the no-ack path and the final
-            // path re-enable it and hide the progress bars.
-            gridWholeWindow.IsEnabled = false;
-            labelProgressBar1.Content = "Sending data to device...";
-            this.labelProgressBar3.Content = this.labelProgressBar1.Content;
-            labelProgressBar1.Visibility = Visibility.Visible;
-            labelProgressBar3.Visibility = Visibility.Visible;
-            progressBar1.Value = 0;
-            progressBar3.Value = 0;
-            progressBar1.Visibility = Visibility.Visible;
-            progressBar3.Visibility = Visibility.Visible;
-            int i = 1;
-            string resonse = "";
-            int timesDataReadReady = 0;
-            foreach (string data in packetArray)
-            {
-                // Skip the 4-character transport header so the log shows only payload text.
-                textBoxCommunicationLog.Text += data.ToString().Substring(4);
-                COMPort.SendSerialPort(data);
-                // Progress is the share of packets sent so far. For example, with 8 packets the
-                // bar steps 12, 25, 37 and so on up to 100.
-                progressBar1.Value = (i++ * 100) / packetArray.Count;
-                this.progressBar3.Value = progressBar1.Value;
-                // The short pause runs through ExecuteWait, so the window keeps repainting while
-                // the device handles the packet.
-                Wait(10);
-                bool ackReady = false;
-                timesDataReadReady = 0;
-                while ((!ackReady) && (timesDataReadReady < 4))
-                {
-                    try
-                    {
-                        resonse += COMPort.ReadSerialPort();
-                        // The device acks each packet with a leading '|'. Reading continues until
-                        // that character arrives or four reads time out.
-                        ackReady = (resonse.Length >= 1) && (resonse.ElementAt(0).Equals('|'));
-                        if (ackReady)
-                        {
-                            // Only the ack character is removed. Any text after it is already part
-                            // of the device's reply and stays buffered for the reply loop below.
-                            resonse = resonse.Substring(1);
-                        }
-                    }
-                    catch (System.TimeoutException)
-                    {
-                        timesDataReadReady ++;
-                    }
-                }
-                if (!ackReady)
-                {
-                    // If any packet goes unacknowledged, the rest are not sent. The port is closed
-                    // and the UI is restored before reporting.
-                    COMPort.CloseSerialPort();
-                    labelProgressBar1.Visibility = Visibility.Hidden;
-                    labelProgressBar3.Visibility = Visibility.Hidden;
-                    progressBar1.Visibility = Visibility.Hidden;
-                    progressBar3.Visibility = Visibility.Hidden;
-                    gridWholeWindow.IsEnabled = true;
-                    textBoxCommunicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
-                    GUIstatusBar.Content = "Device failed to respond.";
-                    MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    return;
-                }
-            }
-            bool okReceived = false;
-            bool failReceived = false;
-            string message = "";
-            int timesReceived = 0;
-            bool messageReady = false;
-            // Because timesReceived * 4 < 4 only holds while timesReceived is 0, a single round
-            // with no complete packet ends the wait for a reply.
-            while (!(okReceived | failReceived) && timesReceived * 4 < 4)
-            {
-                timesDataReadReady = 0;
-                // A false result from ValidateNullL2TransportLayer is taken to mean a whole packet
-                // is buffered. Bytes left over after the last ack may already hold one, so they
-                // are checked before reading again.
-                messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
-                while (!messageReady && timesDataReadReady < 10)
-                {
-                    try
-                    {
-                        resonse += COMPort.ReadSerialPort();
-                        messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
-                    }
-                    catch (System.TimeoutException)
-                    {
-                        timesDataReadReady ++;
-                    }
-                }
-                if (messageReady)
-                {
-                    // Byte 124 is '|', the same character the device sends as its ack. Each
-                    // received packet is acknowledged this way so the device sends the next one.
-                    COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
-                    // Each received packet is a 4-character transport header plus 59 payload
-                    // characters, 63 in all. Only the payload is appended to the reassembled
-                    // message.
-                    message += resonse.Substring(4, 59);
-                    // Anything beyond the 63 characters just consumed belongs to the next packet,
-                    // so it is kept instead of being dropped.
-                    if (resonse.Length > 63)
-                    {
-                        resonse = resonse.Substring(63);
-                    }
-                    else
-                    {
-                        resonse = "";
-                    }
-                    // A reply is complete once the text holds at least the length declared in its
-                    // first 6 hex characters. The character at index 6 is the type: '!' means the
-                    // write succeeded and '1' means it failed. Any other type keeps the loop
-                    // reading.
-                    okReceived = ((message.ElementAt(6).Equals('!')) && (message.Length >= message.Substring(0, 6).FromHex()));
-                    failReceived = ((message.ElementAt(6).Equals('1')) && (message.Length >= message.Substring(0, 6).FromHex()));
-                    if ((okReceived) || (failReceived))
-                    {
-                        // Trim to the declared length so padding from the last packet is dropped.
-                        message = message.Substring(0, (int)message.Substring(0, 6).FromHex());
-                    }
-                }
-                else
-                {
-                    timesReceived ++;
-                }
-            }
-            COMPort.CloseSerialPort();
-            labelProgressBar1.Visibility = Visibility.Hidden;
-            labelProgressBar3.Visibility = Visibility.Hidden;
-            progressBar1.Visibility = Visibility.Hidden;
-            progressBar3.Visibility = Visibility.Hidden;
-            gridWholeWindow.IsEnabled = true;
-            // Success only shows a status message, while failure and no reply also show a message
-            // box.
-            if (okReceived)
-            {
-                textBoxCommunicationLog.Text += "\nThe device reported that configuration was performed successfully.\n";
-                GUIstatusBar.Content = "Configuration written OK.";
-                return;
-            }
-            if (failReceived)
-            {
-                textBoxCommunicationLog.Text += "The device reported that configuration FAILED.\n";
-                GUIstatusBar.Content = "Write configuration failed.";
-                MessageBox.Show("The device reported that configuration FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
-                return;
-            }
-            textBoxCommunicationLog.Text += "\nConfiguration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).\n";
-            GUIstatusBar.Content = "Device failed to respond.";
-            MessageBox.Show("Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
+            return xml;
         }
 
         // The following method implements a simple delay (with interval as the delay time in milliseconds)
@@ -747,7 +752,7 @@ namespace LordaTra
                                 textBoxDeviceName.Text = connParser.name;
                                 // Device tab info
                                 guiModel1.Content = MustangFamilyToModel(MustangDevice.currentMustangFamily, connParser.type);
-                                guiMacAddress1.Content = FormatMacAddress(connParser.macAddress);
+                                guiMacAddress1.Content = Window6.FormatMacAddress(connParser.macAddress);
                                 guiSensorFwVersion1.Content = connParser.firmwareVersion;
                                 guiClockFwVersion1.Content = connParser.firmwareVersion;
                                 guiComFwVersion1.Content = connParser.comVersion;
@@ -762,7 +767,7 @@ namespace LordaTra
                                 checkBoxShowDayOfWeek.IsEnabled = SetEnableCheckBoxShowDayOfWeek(checkBoxShowDayOfWeek.IsEnabled, connParser.type, MustangDevice.currentMustangFamily);
                                 // Wireless tab info
                                 guiModel2.Content = MustangFamilyToModel(MustangDevice.currentMustangFamily, connParser.type);
-                                guiMacAddress2.Content = FormatMacAddress(connParser.macAddress);
+                                guiMacAddress2.Content = Window6.FormatMacAddress(connParser.macAddress);
                                 guiSensorFwVersion2.Content = connParser.firmwareVersion;
                                 guiClockFwVersion2.Content = connParser.firmwareVersion;
                                 guiComFwVersion2.Content = connParser.comVersion;
@@ -774,7 +779,7 @@ namespace LordaTra
                                 guiNuvotonSerialNumber2.Content = connParser.serialNumber;
                                 // Wired tab info
                                 guiModel3.Content = MustangFamilyToModel(MustangDevice.currentMustangFamily, connParser.type);
-                                guiMacAddress3.Content = FormatMacAddress(connParser.macAddress);
+                                guiMacAddress3.Content = Window6.FormatMacAddress(connParser.macAddress);
                                 guiSensorFwVersion3.Content = connParser.firmwareVersion;
                                 guiClockFwVersion3.Content = connParser.firmwareVersion;
                                 guiComFwVersion3.Content = connParser.comVersion;

@@ -1293,7 +1293,7 @@ namespace LordaTra
                 + "You must contact Fenteria Wireless to learn how to correct this error.\n";
         }
 
-        private String FormatMacAddress(string s)
+        internal static String FormatMacAddress(string s)
         {
             string rt = "";
             List<string> chunks = new List<string>(Regex.Split(s, @"(?<=\G.{2})", RegexOptions.Singleline));

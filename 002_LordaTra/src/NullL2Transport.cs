@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace LordaTra
+{
+    // First character of every transport frame
+    public enum NullL2TransportTypeCodes
+    {
+        UnsegmentedTypeCode = 0x01,     // The whole message fits in one frame
+        FirstSegmentTypeCode = 0x02,
+        MiddleSegmentTypeCode = 0x03,
+        LastSegmentTypeCode = 0x04
+    }
+
+    // Cuts messages into the fixed-size frames sent over the serial port, and checks received frames
+    //  Frame (63 characters, each 0 to 255):
+    //      [type code][sequence number][2-character check of the payload][59 payload characters]
+    //  The payload of the last (or only) frame is padded with '\0'.
+    public static class NullL2Transport
+    {
+        private const int headerLength = 4;
+        private const int payloadLength = 59;
+        private const int frameLength = headerLength + payloadLength;
+
+        // Builds one frame
+        public static string NullL2TransportLayer(NullL2TransportTypeCodes typeCode, int sequence, string payload)
+        {
+            payload = payload.PadRight(payloadLength, '\0');
+            return ((char)typeCode).ToString() + (char)(sequence % 256) + PayloadCheck(payload) + payload;
+        }
+
+        // Cuts a whole message (length + type character + body) into frames, in sending order
+        public static List<string> CreatePackets(string message)
+        {
+            List<string> packets = new List<string>();
+
+            if (message.Length <= payloadLength)
+            {
+                packets.Add(NullL2TransportLayer(NullL2TransportTypeCodes.UnsegmentedTypeCode, 0, message));
+                return packets;
+            }
+
+            int sequence = 0;
+            for (int start = 0; start < message.Length; start += payloadLength)
+            {
+                NullL2TransportTypeCodes typeCode = NullL2TransportTypeCodes.MiddleSegmentTypeCode;
+                if (start == 0)
+                {
+                    typeCode = NullL2TransportTypeCodes.FirstSegmentTypeCode;
+                }
+                else if (start + payloadLength >= message.Length)
+                {
+                    typeCode = NullL2TransportTypeCodes.LastSegmentTypeCode;
+                }
+                packets.Add(NullL2TransportLayer(typeCode, sequence++, message.Substring(start, Math.Min(payloadLength, message.Length - start))));
+            }
+            return packets;
+        }
+
+        // Function Returns False If the Buffer Starts with a Complete, Valid Frame, True If Not (Yet)
+        public static bool ValidateNullL2TransportLayer(string buffer)
+        {
+            if (buffer.Length < frameLength)
+            {
+                return true;
+            }
+            if (!Enum.IsDefined(typeof(NullL2TransportTypeCodes), (int)buffer[0]))
+            {
+                return true;
+            }
+            return buffer.Substring(2, 2) != PayloadCheck(buffer.Substring(headerLength, payloadLength));
+        }
+
+        // The check is the low 16 bits of the payload's CRC-32, high byte first
+        private static string PayloadCheck(string payload)
+        {
+            ulong crc = CRC.calculateCRC32(payload.Select(c => (byte)c).ToArray());
+            return ((char)((crc >> 8) & 0xFF)).ToString() + ((char)(crc & 0xFF)).ToString();
+        }
+    }
+}
