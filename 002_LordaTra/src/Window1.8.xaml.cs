@@ -86,9 +86,14 @@ namespace LordaTra
             // ParseWriteConfigXML also sets the loaded-configuration version from the file.
             WriteConfig config = new WriteConfig();
             config.ParseWriteConfigXML(ConfigurationFile.ReadConfigFile(pathFile));
-            MustangDevice.currentXmlProtocolVersion = config.protocolVersion;
-            MustangDevice.consistencyCheckXmlProtocolVersion = config.protocolVersion;
-            MustangDevice.currentMustangFamily = DetectMustangFamily(config.protocolVersion, "");
+            // A connected device keeps its own version; WriteConfig then writes the file's settings
+            // across the versions (cross-configuration).
+            if (!connected)
+            {
+                MustangDevice.currentXmlProtocolVersion = config.protocolVersion;
+                MustangDevice.consistencyCheckXmlProtocolVersion = config.protocolVersion;
+                MustangDevice.currentMustangFamily = DetectMustangFamily(config.protocolVersion, "");
+            }
 
             ShowConfiguration(config);
             // A configuration that is not viewable shows the Load File tab instead.
@@ -127,6 +132,9 @@ namespace LordaTra
         private void ShowConfiguration(WriteConfig c)
         {
             MustangDevice.ReportMethodEntry();
+
+            // The profile lists fit the version before the mode switch names their entries.
+            BackwardsCompatibilityCheck();
 
             // A configuration that came from OneVue carries an account key. The mode is switched
             // before the profiles are filled, because AMP mode clears the profile names and IDs,
@@ -224,8 +232,12 @@ namespace LordaTra
             // protocol versions "3" and "4".
             if (MustangDevice.currentXmlProtocolVersion.Equals("3", StringComparison.Ordinal) || MustangDevice.currentXmlProtocolVersion.Equals("4", StringComparison.Ordinal))
             {
-                // The combo box's values are the table's integer TimeZoneIndex.
-                cmboTimeZone.SelectedValue = Convert.ToInt32(c.timeZoneIndex);
+                // The combo box's values are the table's integer TimeZoneIndex. A device's clock
+                // settings are optional, and a file of another version has none.
+                if (c.timeZoneIndex.Length > 0)
+                {
+                    cmboTimeZone.SelectedValue = Convert.ToInt32(c.timeZoneIndex);
+                }
                 // Interval "3" is every third day. Interval "1" is the schedule when times were
                 // entered, and daily when all six are blank.
                 if ("3" == c.dailyCheckInInterval)
@@ -286,8 +298,6 @@ namespace LordaTra
             textBoxServer1IpAddress.Text = c.mgmtSystem1Address;
             textBoxServer2IpAddress.Text = c.mgmtSystem2Address;
 
-            BackwardsCompatibilityCheck();
-            ManageDeviceConfigurationTabs(MustangDevice.currentXmlProtocolVersion);
             ConfigureFirmwareUpgradeGui(MustangDevice.currentMustangFamily, connected);
             LoadWirelessProfileIntoBoxes();
             LoadWiredProfileIntoBoxes();

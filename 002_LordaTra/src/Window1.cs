@@ -391,7 +391,11 @@ namespace LordaTra
                 ((ComboBoxItem)comboBoxWirelessProfileNumber.Items[1]).Content = "Wireless: Alternate";
                 ((ComboBoxItem)comboBoxWirelessProfileNumber.Items[2]).Content = "Wireless: Migration";
                 ((ComboBoxItem)comboBoxWiredProfileNumber.Items[0]).Content = "Wired: Primary";
-                ((ComboBoxItem)comboBoxWiredProfileNumber.Items[1]).Content = "Wired: Migration";
+                // Protocol 1 has a single wired profile (see BackwardsCompatibilityCheck).
+                if (2 == comboBoxWiredProfileNumber.Items.Count)
+                {
+                    ((ComboBoxItem)comboBoxWiredProfileNumber.Items[1]).Content = "Wired: Migration";
+                }
                 // In OneVue mode the profile fields stay locked until the user chooses to edit a
                 // profile.
                 wirelessProfileContents.IsEnabled = false;
