@@ -88,6 +88,9 @@ namespace LordaTra
         {
             MustangDevice.ReportMethodEntry();
             connected = true;
+            // Window6's connection sets only the current version and family.
+            MustangDevice.consistencyCheckXmlProtocolVersion = MustangDevice.currentXmlProtocolVersion;
+            BackwardsCompatibilityCheck();
             textBoxCommunicationLog.Text += "Connected to the device on " + COMPort.activeComPort + ".\n";
             GUIstatusBar.Content = "Connected on " + COMPort.activeComPort + ".";
             EnableDeviceCommands(true);
@@ -119,8 +122,10 @@ namespace LordaTra
             }
             // These buttons send to COMPort.activeComPort without connecting first.
             buttonWriteCertificate.IsEnabled = isConnected && (0 < radiusCaCertificateFileName.Length) && (0 < radiusClientCertificateFileName.Length) && (0 < radiusClientPrivateKeyFileName.Length);
-            buttonUpgradeFirmware.IsEnabled = isConnected && (0 < upgradeFirmwareFileName.Length);
             ConfigureFirmwareUpgradeGui(MustangDevice.currentMustangFamily, isConnected);
+            // The firmware types were rebuilt for the device, so a file is chosen again (which
+            // enables buttonUpgradeFirmware when connected).
+            comboBoxFirmwareType_DropDownClosed(this, EventArgs.Empty);
             Visibility statsVisibility = isConnected ? Visibility.Visible : Visibility.Hidden;
             gridDeviceStats1.Visibility = statsVisibility;
             gridDeviceStats2.Visibility = statsVisibility;
@@ -281,6 +286,7 @@ namespace LordaTra
                 case XmlParseResultType.Success:
                     textBoxCommunicationLog.Text += "Device data shown above was parsed without error.\n";
                     ShowConfiguration(readConfig);
+                    HandleViewable("");
                     ManageDeviceConfigurationTabs(MustangDevice.currentXmlProtocolVersion);
                     GUIstatusBar.Content = "Configuration read OK.";
                     break;

@@ -30,7 +30,12 @@ namespace LordaTra
                 pathFile = dialog.FileName;
             }
 
+            // A file keeps the whole configuration, so it is written as not crossing protocol
+            // versions (WriteConfig leaves settings out of a cross-configuration for a device).
+            string loadedVersion = MustangDevice.loadedConfigurationXmlProtocolVersion;
+            MustangDevice.loadedConfigurationXmlProtocolVersion = "";
             ConfigurationFile.WriteConfigFile(pathFile, CreateWriteConfigFromScreen().CreateWriteConfigXML());
+            MustangDevice.loadedConfigurationXmlProtocolVersion = loadedVersion;
             PersistentStorageFile.SaveLastPWG(pathFile);
             this.Title = "LordaTra - " + Path.GetFileName(pathFile);
             textBoxCommunicationLog.Text += "Configuration saved to " + pathFile + "\n";
@@ -238,6 +243,12 @@ namespace LordaTra
                 {
                     cmboTimeZone.SelectedValue = Convert.ToInt32(c.timeZoneIndex);
                 }
+                // Saving and writing need a time zone; one that DSTRules.csv lacks leaves none.
+                if (cmboTimeZone.SelectedIndex < 0)
+                {
+                    textBoxCommunicationLog.Text += "Time zone " + c.timeZoneIndex + " is not in DSTRules.csv; the first time zone is selected instead.\n";
+                    cmboTimeZone.SelectedIndex = 0;
+                }
                 // Interval "3" is every third day. Interval "1" is the schedule when times were
                 // entered, and daily when all six are blank.
                 if ("3" == c.dailyCheckInInterval)
@@ -299,6 +310,8 @@ namespace LordaTra
             textBoxServer2IpAddress.Text = c.mgmtSystem2Address;
 
             ConfigureFirmwareUpgradeGui(MustangDevice.currentMustangFamily, connected);
+            // The firmware types were rebuilt, so a chosen file may no longer match its type.
+            comboBoxFirmwareType_DropDownClosed(this, EventArgs.Empty);
             LoadWirelessProfileIntoBoxes();
             LoadWiredProfileIntoBoxes();
         }

@@ -444,6 +444,8 @@ namespace LordaTra
         private void HandleViewable(string filename)
         {
             MustangDevice.ReportMethodEntry();
+            // RestoreToolbarMenuStatus must not turn printing back on.
+            toolbarMenuStatus.Print = configViewable;
             // When the configuration is not viewable, printing and print preview are disabled and
             // the load-file tab is shown instead.
             if (configViewable)
