@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -8,18 +9,20 @@ namespace LordaTra.Tests
     public class MessageTests
     {
         // A message (6-digit length + type character + body) cut into frames comes back whole when
-        // the frames are read the way the receive loops read them: a buffer is taken when it starts
-        // with a valid frame, its Substring(4, 59) is kept and 63 characters are dropped.
+        // the frames arrive as the port delivers them (bytes as COMPort.SendSerialPort makes them,
+        // read back through SerialPort's ASCII encoding) and are read the way the receive loops read
+        // them: a buffer is taken when it starts with a valid frame, its Substring(4, 59) is kept and
+        // 63 characters are dropped. Replies are XML, so the body is 7-bit.
         [Theory]
         [InlineData(0)]     // one unsegmented frame
         [InlineData(150)]   // first, middle and last segments
         public void CreatePacketsFramesRebuildTheMessage(int bodyLength)
         {
-            string body = new string(Enumerable.Range(0, bodyLength).Select(i => (char)(i * 7 % 256)).ToArray());
+            string body = new string(Enumerable.Range(0, bodyLength).Select(i => (char)(i * 7 % 128)).ToArray());
             string message = MessageLength.ToHex(7 + body.Length) + "&" + body;
 
             List<string> packets = NullL2Transport.CreatePackets(message);
-            string buffer = string.Concat(packets);
+            string buffer = Encoding.ASCII.GetString(string.Concat(packets).Select(Convert.ToByte).ToArray());
             string received = "";
             while (buffer.Length > 0)
             {

@@ -14,9 +14,10 @@ namespace LordaTra
     }
 
     // Cuts messages into the fixed-size frames sent over the serial port, and checks received frames
-    //  Frame (63 characters, each 0 to 255):
+    //  Frame (63 characters):
     //      [type code][sequence number][2-character check of the payload][59 payload characters]
-    //  The payload of the last (or only) frame is padded with '\0'.
+    //  The payload of the last (or only) frame is padded with '\0'. The port reads replies as ASCII, which turns
+    //  every byte of 0x80 and above into '?', so the type code and the check are 7-bit characters.
     public static class NullL2Transport
     {
         private const int headerLength = 4;
@@ -72,11 +73,11 @@ namespace LordaTra
             return buffer.Substring(2, 2) != PayloadCheck(buffer.Substring(headerLength, payloadLength));
         }
 
-        // The check is the low 16 bits of the payload's CRC-32, high byte first
+        // The check is the low 8 bits of the payload's CRC-32, as 2 upper-case hex digits
         private static string PayloadCheck(string payload)
         {
             ulong crc = CRC.calculateCRC32(payload.Select(c => (byte)c).ToArray());
-            return ((char)((crc >> 8) & 0xFF)).ToString() + ((char)(crc & 0xFF)).ToString();
+            return (crc & 0xFF).ToString("X2");
         }
     }
 }
