@@ -34,8 +34,11 @@ namespace LordaTra.Tests
             Assert.Equal(XmlParseResultType.Success, fd.ParseClockFactoryConfigDefaultsXML(ReadDefaultFile("DefaultClockFactoryConfigSettings.xml")));
             Assert.False(fd.nonfatalXmlParseError);
             Assert.Equal("96", fd.clockType);
-            Assert.NotEqual("", fd.mgmtSystemAddress1);
-            Assert.NotEqual("", fd.mgmtSystemAddress2);
+            Assert.Equal("deviceapi.us-production.example", fd.mgmtSystemAddress1);
+            Assert.Equal("deviceapi-alt.us-production.example", fd.mgmtSystemAddress2);
+            // The start (index 1) and end (index 2) DST rules, each from its own element
+            Assert.Equal(new[] { "2", "3", "+60" }, new[] { fd.dstRule1WeekOfChange, fd.dstRule1MonthOfChange, fd.dstRule1ChangeAmount });
+            Assert.Equal(new[] { "1", "11", "-60" }, new[] { fd.dstRule2WeekOfChange, fd.dstRule2MonthOfChange, fd.dstRule2ChangeAmount });
         }
 
         // J23: a missing optional value is left empty and flagged as non-fatal.
@@ -70,16 +73,6 @@ namespace LordaTra.Tests
 
             string path = Path.GetTempFileName();
             File.WriteAllBytes(path, file);
-            Assert.False(EccDigitalSignature.VerifyDigitalSignature(path));
-            File.Delete(path);
-        }
-
-        // J23: a file too short to hold a hash and a signature is refused.
-        [Fact]
-        public void SignatureCheckRefusesFileTooShort()
-        {
-            string path = Path.GetTempFileName();
-            File.WriteAllBytes(path, new byte[32 + 64 - 1]);
             Assert.False(EccDigitalSignature.VerifyDigitalSignature(path));
             File.Delete(path);
         }

@@ -131,7 +131,10 @@ namespace LordaTra
             string xml = rc.CreateRegulateCalibrateXML();
             w1.textBoxCommunicationLog.Text += "Attempting to send the following Regulate-Calibrate data to the device:\n" + xml + "\n";
 
+            // No second click while the port is in use
+            IsEnabled = false;
             string reply = w1.SendAndReceive(((char)SensorMessageCodes.RegulateCalibrate).ToString() + xml, (char)SensorMessageCodes.RegulateCalibrate, (char)SensorMessageCodes.RegulateCalibrateNack);
+            IsEnabled = true;
 
             if (reply.Length == 0)
             {

@@ -1934,6 +1934,7 @@ namespace LordaTra
                 _filecontent += "\n";
 
                 string _target = "c:\\Fenteria Wireless";
+                System.IO.Directory.CreateDirectory(_target);
 
                 if (!System.IO.File.Exists(_target + "\\FactoryConfigLog.csv"))
                 {
