@@ -19,7 +19,8 @@ namespace Win7infInstaller
 					StartInfo =
 					{
 						FileName = "pnputil.exe",
-						Arguments = "/add-driver usbser.inf",
+						// "-a" adds the driver package on Vista and 7, and later pnputil versions still take it.
+						Arguments = "-a usbser.inf",
 						WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
 						CreateNoWindow = true,
 						UseShellExecute = false,
@@ -28,6 +29,8 @@ namespace Win7infInstaller
 				};
 				p.Start();
 				p.WaitForExit();
+				// pnputil's failure becomes the installer's exit code.
+				Environment.ExitCode = p.ExitCode;
 			}
 		}
 	}
