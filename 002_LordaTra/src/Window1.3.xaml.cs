@@ -243,9 +243,9 @@ namespace LordaTra
             currentMargin.Top += lineHeight;
             currentItem = (radiusClientPrivateKeyFileName.Length == 0) ? "(Undefined)" : Path.GetFileName(radiusClientPrivateKeyFileName);
             fixedPage.Children.Add(CreatePageItem("Private Key for Client Certificate", currentItem, currentMargin));
-            // Returns to the left column, below wireless profile 2. The wired section is placed
-            // from this height, which is measured on the left column only.
-            currentMargin.Top = group2Height;
+            // Returns to the left column, below the longer of the two columns (wireless profile 2,
+            // or profile 3 and the certificates), so the wired section overlaps neither.
+            currentMargin.Top = Math.Max(group2Height, currentMargin.Top);
             currentMargin.Left = 0.0;
             currentMargin.Top += groupHeight;
             fixedPage.Children.Add(CreatePageSubtitle("Wired Profile 1", currentMargin));
