@@ -42,96 +42,39 @@ namespace LordaTra
             Wait(10);
 
             COMPort.OpenSerialPort(COMPort.activeComPort);
-            // The request is a single unsegmented message: a hex length prefix covering 7
-            // characters (the 6-character prefix plus the '#' type code), then the '#' type code
-            // itself.
-            string packetCollection = NullL2Transport.NullL2TransportLayer(
-                NullL2TransportTypeCodes.UnsegmentedTypeCode,
-                0,
-                MessageLength.ToHex(7) + '#');
-            COMPort.SendSerialPort(packetCollection);
-
-            //
-            // The first response should be the ACK ('|')
-            //
-            string tempSerialPortResponseString = "";
-            bool continueWaiting = false;
-            int tries = 0;
-
-            // Wait for and find the serial port response to the message we sent to the device
-            while ((continueWaiting == false) & (tries < 4))
+            try
             {
-                try
-                {
-                    tempSerialPortResponseString += COMPort.ReadSerialPort();
-                    // Only the first buffered character is tested. If the reply does not start
-                    // with '|', more reads are appended but the check still fails, so the loop
-                    // ends only when the timeouts run out.
-                    continueWaiting = (tempSerialPortResponseString.Length >= 1) && (tempSerialPortResponseString.ElementAt(0).Equals('|'));
-                    if (continueWaiting)
-                    {
-                        // We already captured the first ACK character, remove it from the front
-                        tempSerialPortResponseString = tempSerialPortResponseString.Substring(1);
-                    }
-                }
-                catch (TimeoutException)
-                {
-                    tries++;
-                }
-            }
+                // The request is a single unsegmented message: a hex length prefix covering 7
+                // characters (the 6-character prefix plus the '#' type code), then the '#' type code
+                // itself.
+                string packetCollection = NullL2Transport.NullL2TransportLayer(
+                    NullL2TransportTypeCodes.UnsegmentedTypeCode,
+                    0,
+                    MessageLength.ToHex(7) + '#');
+                COMPort.SendSerialPort(packetCollection);
 
-            // If we failed to receive a response from the device
-            if (!continueWaiting)
-            {
-                // Every early exit must close the port and re-enable the window, or the next
-                // command finds the port still open and the UI disabled.
-                COMPort.CloseSerialPort();
-                awaitingResultsPopup.IsOpen = false;
-
-                // Restore the cursor
-                gridWholeWindow.Cursor = tempCursor;
-                gridWholeWindow.IsEnabled = true;
-
-                textBoxCommunicationLog.Text += "Device data cannot be read, because the sensor device failed to respond.\n";
-                GUIstatusBar.Content = "Device failed to respond.";
-
-                MessageBox.Show(
-                            "Device data cannot be read, because the sensor device failed to respond.",
-                            "Error",
-                            MessageBoxButton.OK,
-                            MessageBoxImage.Hand);
-
-                return;
-            }
-
-            //
-            // Wait until we've received the other end's messages
-            //
-            bool transferCompleted = false;
-            bool transferFailed = false;
-
-            // Read any messages coming from the other device
-            string tempMessageString = "";
-
-            int attemptCount = 0;
-            bool validated = false;
-
-            // Continue receiving packets until either the timeout duration passes, or we receive confirmation that the other end rec'd all
-            while ((transferCompleted == false) && (transferFailed == false) && (attemptCount * 4 < 700))
-            {
-                tries = 0;
-                // The validator's result is negated, so it returns false for a complete packet.
-                // Checking before reading lets a packet already buffered behind the ACK be
-                // processed without waiting for more serial data.
-                validated = !NullL2Transport.ValidateNullL2TransportLayer(tempSerialPortResponseString);
+                //
+                // The first response should be the ACK ('|')
+                //
+                string tempSerialPortResponseString = "";
+                bool continueWaiting = false;
+                int tries = 0;
 
                 // Wait for and find the serial port response to the message we sent to the device
-                while ((!validated) && (tries < 4))
+                while ((continueWaiting == false) & (tries < 4))
                 {
                     try
                     {
                         tempSerialPortResponseString += COMPort.ReadSerialPort();
-                        validated = !NullL2Transport.ValidateNullL2TransportLayer(tempSerialPortResponseString);
+                        // Only the first buffered character is tested. If the reply does not start
+                        // with '|', more reads are appended but the check still fails, so the loop
+                        // ends only when the timeouts run out.
+                        continueWaiting = (tempSerialPortResponseString.Length >= 1) && (tempSerialPortResponseString.ElementAt(0).Equals('|'));
+                        if (continueWaiting)
+                        {
+                            // We already captured the first ACK character, remove it from the front
+                            tempSerialPortResponseString = tempSerialPortResponseString.Substring(1);
+                        }
                     }
                     catch (TimeoutException)
                     {
@@ -139,183 +82,252 @@ namespace LordaTra
                     }
                 }
 
-                if (validated)
+                // If we failed to receive a response from the device
+                if (!continueWaiting)
                 {
-                    // Send ACK to acknowledge receipt and processing of the data packet from the device
-                    COMPort.SendSerialPort(Encoding.ASCII.GetString(new Byte[] { 0x7C }));
+                    // Every early exit must close the port and re-enable the window, or the next
+                    // command finds the port still open and the UI disabled.
+                    COMPort.CloseSerialPort();
+                    awaitingResultsPopup.IsOpen = false;
 
-                    // Remove the extraneous pieces of the data packet, and keep just the body.
-                    tempMessageString += tempSerialPortResponseString.Substring(4, 59);
-                    // Anything past 63 characters already belongs to the next packet, so it is
-                    // kept as the start of the next read instead of being dropped.
-                    if (tempSerialPortResponseString.Length > 63)
+                    // Restore the cursor
+                    gridWholeWindow.Cursor = tempCursor;
+                    gridWholeWindow.IsEnabled = true;
+
+                    textBoxCommunicationLog.Text += "Device data cannot be read, because the sensor device failed to respond.\n";
+                    GUIstatusBar.Content = "Device failed to respond.";
+
+                    MessageBox.Show(
+                                "Device data cannot be read, because the sensor device failed to respond.",
+                                "Error",
+                                MessageBoxButton.OK,
+                                MessageBoxImage.Hand);
+
+                    return;
+                }
+
+                //
+                // Wait until we've received the other end's messages
+                //
+                bool transferCompleted = false;
+                bool transferFailed = false;
+
+                // Read any messages coming from the other device
+                string tempMessageString = "";
+
+                int attemptCount = 0;
+                bool validated = false;
+
+                // Continue receiving packets until either the timeout duration passes, or we receive confirmation that the other end rec'd all
+                while ((transferCompleted == false) && (transferFailed == false) && (attemptCount * 4 < 700))
+                {
+                    tries = 0;
+                    // The validator's result is negated, so it returns false for a complete packet.
+                    // Checking before reading lets a packet already buffered behind the ACK be
+                    // processed without waiting for more serial data.
+                    validated = !NullL2Transport.ValidateNullL2TransportLayer(tempSerialPortResponseString);
+
+                    // Wait for and find the serial port response to the message we sent to the device
+                    while ((!validated) && (tries < 4))
                     {
-                        tempSerialPortResponseString = tempSerialPortResponseString.Substring(63);
+                        try
+                        {
+                            tempSerialPortResponseString += COMPort.ReadSerialPort();
+                            validated = !NullL2Transport.ValidateNullL2TransportLayer(tempSerialPortResponseString);
+                        }
+                        catch (TimeoutException)
+                        {
+                            tries++;
+                        }
+                    }
+
+                    if (validated)
+                    {
+                        // Send ACK to acknowledge receipt and processing of the data packet from the device
+                        COMPort.SendSerialPort(Encoding.ASCII.GetString(new Byte[] { 0x7C }));
+
+                        // Remove the extraneous pieces of the data packet, and keep just the body.
+                        tempMessageString += tempSerialPortResponseString.Substring(4, 59);
+                        // Anything past 63 characters already belongs to the next packet, so it is
+                        // kept as the start of the next read instead of being dropped.
+                        if (tempSerialPortResponseString.Length > 63)
+                        {
+                            tempSerialPortResponseString = tempSerialPortResponseString.Substring(63);
+                        }
+                        else
+                        {
+                            tempSerialPortResponseString = "";
+                        }
+
+                        // Check to see if we've got a complete message yet
+                        transferCompleted = tempMessageString.ElementAt(6).Equals('#') & (tempMessageString.Length >= MessageLength.FromHex(tempMessageString.Substring(0, 6)));
+                        // Type code '3' marks a failed test; the reply then carries an error number at
+                        // index 7, read below.
+                        transferFailed = tempMessageString.ElementAt(6).Equals('3') & (tempMessageString.Length >= MessageLength.FromHex(tempMessageString.Substring(0, 6)));
+
+                        // Delete anything that was tacked onto the end of the payload
+                        if (transferCompleted || transferFailed)
+                        {
+                            // Bodies are a fixed 59 characters, so the last packet may carry padding
+                            // past the declared length; trimming to that length leaves only the real
+                            // message.
+                            tempMessageString = tempMessageString.Substring(0, (int)MessageLength.FromHex(tempMessageString.Substring(0, 6)));
+                        }
                     }
                     else
                     {
-                        tempSerialPortResponseString = "";
-                    }
-
-                    // Check to see if we've got a complete message yet
-                    transferCompleted = tempMessageString.ElementAt(6).Equals('#') & (tempMessageString.Length >= MessageLength.FromHex(tempMessageString.Substring(0, 6)));
-                    // Type code '3' marks a failed test; the reply then carries an error number at
-                    // index 7, read below.
-                    transferFailed = tempMessageString.ElementAt(6).Equals('3') & (tempMessageString.Length >= MessageLength.FromHex(tempMessageString.Substring(0, 6)));
-
-                    // Delete anything that was tacked onto the end of the payload
-                    if (transferCompleted || transferFailed)
-                    {
-                        // Bodies are a fixed 59 characters, so the last packet may carry padding
-                        // past the declared length; trimming to that length leaves only the real
-                        // message.
-                        tempMessageString = tempMessageString.Substring(0, (int)MessageLength.FromHex(tempMessageString.Substring(0, 6)));
+                        // Only a pass where no packet validated counts toward the timeout, so a device
+                        // sending slowly but steadily is never cut off.
+                        attemptCount++;
                     }
                 }
-                else
+
+                COMPort.CloseSerialPort();
+                awaitingResultsPopup.IsOpen = false;
+                gridWholeWindow.IsEnabled = true;
+
+                // Restore the cursor
+                gridWholeWindow.Cursor = tempCursor;
+                Wait(10);
+
+                // Read the response we got from the device
+                if (transferCompleted == true)
                 {
-                    // Only a pass where no packet validated counts toward the timeout, so a device
-                    // sending slowly but steadily is never cut off.
-                    attemptCount++;
-                }
-            }
-
-            COMPort.CloseSerialPort();
-            awaitingResultsPopup.IsOpen = false;
-            gridWholeWindow.IsEnabled = true;
-
-            // Restore the cursor
-            gridWholeWindow.Cursor = tempCursor;
-            Wait(10);
-
-            // Read the response we got from the device
-            if (transferCompleted == true)
-            {
-                textBoxCommunicationLog.Text += "Test was successful.\n";
-                GUIstatusBar.Content = "Test was successful.";
-
-                MessageBox.Show(
-                            "The device successfully connected to the server via Profile 1.",
-                            "Status",
-                            MessageBoxButton.OK,
-                            MessageBoxImage.Asterisk);
-            }
-            else if (transferFailed == true)
-            {
-                // A failure reply shorter than 8 characters has no error number, so only a general
-                // failure is reported.
-                if (tempMessageString.Length < 8)
-                {
-                    textBoxCommunicationLog.Text += "Test was unsuccessful.\n";
-                    GUIstatusBar.Content = "Test was unsuccessful.";
+                    textBoxCommunicationLog.Text += "Test was successful.\n";
+                    GUIstatusBar.Content = "Test was successful.";
 
                     MessageBox.Show(
-                                "The device failed to connect to the server via Profile 1.",
+                                "The device successfully connected to the server via Profile 1.",
                                 "Status",
                                 MessageBoxButton.OK,
-                                MessageBoxImage.Exclamation);
+                                MessageBoxImage.Asterisk);
+                }
+                else if (transferFailed == true)
+                {
+                    // A failure reply shorter than 8 characters has no error number, so only a general
+                    // failure is reported.
+                    if (tempMessageString.Length < 8)
+                    {
+                        textBoxCommunicationLog.Text += "Test was unsuccessful.\n";
+                        GUIstatusBar.Content = "Test was unsuccessful.";
+
+                        MessageBox.Show(
+                                    "The device failed to connect to the server via Profile 1.",
+                                    "Status",
+                                    MessageBoxButton.OK,
+                                    MessageBoxImage.Exclamation);
+                    }
+                    else
+                    {
+                        // Okay, translate the error number to a verbose message
+                        int errorResult = tempMessageString.ElementAt(7);
+                        string verboseMessageForTextBox;
+                        string verboseMessageForMessageBox;
+                        switch (errorResult)
+                        {
+                            case 1:
+                                verboseMessageForTextBox = "Test was unsuccessful because no SSID was defined.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: No SSID.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no SSID was written to the device for Profile 1.";
+                                break;
+
+                            case 2:
+                                verboseMessageForTextBox = "Test was unsuccessful because no Server 1 hostname/IP was defined.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: No Server 1 address.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no Server 1 domain/IP address was written to the device.";
+                                break;
+
+                            case 3:
+                                verboseMessageForTextBox = "Test was unsuccessful because no static IP address and/or subnet mask was defined.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: No static IP address / subnet mask.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DHCP is not enabled but no static IP address and/or subnet mask was written to the device for Profile 1.";
+                                break;
+
+                            case 4:
+                                verboseMessageForTextBox = "Test was unsuccessful because no static gateway address was defined.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: No static gateway.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DHCP is not enabled but no static gateway address was written to the device for Profile 1.";
+                                break;
+
+                            case 5:
+                                verboseMessageForTextBox = "Test was unsuccessful because no static DNS1 or DNS2 address was defined.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: No static DNS.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DHCP is not enabled but no static DNS1 or DNS2 address was written to the device for Profile 1.";
+                                break;
+
+                            case 6:
+                                verboseMessageForTextBox = "Test was unsuccessful because the access point (SSID) could not be located.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: Access point (SSID) not found.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no access point matches the SSID written to the device for Profile 1.";
+                                break;
+
+                            case 7:
+                                verboseMessageForTextBox = "Test was unsuccessful because association with the access point (SSID) failed.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: Association failed.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because association failed for the SSID written to the device for Profile 1.";
+                                break;
+
+                            case 8:
+                                verboseMessageForTextBox = "Test was unsuccessful because of an IP socket address bind failure.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: IP socket bind failed.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because the IP address written to the device for Profile 1 (or assigned by a DHCP server) could not be bound to a network socket.";
+                                break;
+
+                            case 9:
+                                verboseMessageForTextBox = "Test was unsuccessful because no DHCP lease could be obtained from the access point.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: No DHCP lease.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no DHCP lease could be obtained after associating with the SSID written to the device for Profile 1.";
+                                break;
+
+                            case 10:
+                                verboseMessageForTextBox = "Test was unsuccessful because DNS lookup failed for Server 1's hostname.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: DNS lookup failed.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DNS lookup failed for the Server 1 domain (hostname) address written to the device.  However, the device successfully associated with the SSID written to the device for Profile 1, and successfully obtained a DHCP lease or used static addresses per Profile 1.";
+                                break;
+
+                            case 11:
+                                verboseMessageForTextBox = "Test was unsuccessful because connection to Server 1 port 443 failed.\n";
+                                GUIstatusBar.Content = "Test unsuccessful: port 443 inaccessible.";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because the device could not establish a TCP connection to port 443 at the Server 1 domain/IP address written to the device.  However, the device successfully associated with the SSID written to the device for Profile 1, and successfully obtained a DHCP lease or used static addresses per Profile 1, and successfully performed a DNS lookup for the server's domain (hostname) address if required.";
+                                break;
+
+                            default:
+                                verboseMessageForTextBox = "Test was unsuccessful because unknown error number '" + errorResult.ToString() + "' occurred.\n";
+                                GUIstatusBar.Content = "Test unsuccessful (unknown error).";
+                                verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because unknown error number '" + errorResult.ToString() + "' occurred.";
+                                break;
+                        }
+
+                        textBoxCommunicationLog.Text += verboseMessageForTextBox;
+
+                        MessageBox.Show(
+                        verboseMessageForMessageBox,
+                        "Status",
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Exclamation);
+
+                    }
                 }
                 else
                 {
-                    // Okay, translate the error number to a verbose message
-                    int errorResult = tempMessageString.ElementAt(7);
-                    string verboseMessageForTextBox;
-                    string verboseMessageForMessageBox;
-                    switch (errorResult)
-                    {
-                        case 1:
-                            verboseMessageForTextBox = "Test was unsuccessful because no SSID was defined.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: No SSID.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no SSID was written to the device for Profile 1.";
-                            break;
-
-                        case 2:
-                            verboseMessageForTextBox = "Test was unsuccessful because no Server 1 hostname/IP was defined.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: No Server 1 address.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no Server 1 domain/IP address was written to the device.";
-                            break;
-
-                        case 3:
-                            verboseMessageForTextBox = "Test was unsuccessful because no static IP address and/or subnet mask was defined.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: No static IP address / subnet mask.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DHCP is not enabled but no static IP address and/or subnet mask was written to the device for Profile 1.";
-                            break;
-
-                        case 4:
-                            verboseMessageForTextBox = "Test was unsuccessful because no static gateway address was defined.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: No static gateway.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DHCP is not enabled but no static gateway address was written to the device for Profile 1.";
-                            break;
-
-                        case 5:
-                            verboseMessageForTextBox = "Test was unsuccessful because no static DNS1 or DNS2 address was defined.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: No static DNS.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DHCP is not enabled but no static DNS1 or DNS2 address was written to the device for Profile 1.";
-                            break;
-
-                        case 6:
-                            verboseMessageForTextBox = "Test was unsuccessful because the access point (SSID) could not be located.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: Access point (SSID) not found.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no access point matches the SSID written to the device for Profile 1.";
-                            break;
-
-                        case 7:
-                            verboseMessageForTextBox = "Test was unsuccessful because association with the access point (SSID) failed.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: Association failed.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because association failed for the SSID written to the device for Profile 1.";
-                            break;
-
-                        case 8:
-                            verboseMessageForTextBox = "Test was unsuccessful because of an IP socket address bind failure.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: IP socket bind failed.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because the IP address written to the device for Profile 1 (or assigned by a DHCP server) could not be bound to a network socket.";
-                            break;
-
-                        case 9:
-                            verboseMessageForTextBox = "Test was unsuccessful because no DHCP lease could be obtained from the access point.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: No DHCP lease.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because no DHCP lease could be obtained after associating with the SSID written to the device for Profile 1.";
-                            break;
-
-                        case 10:
-                            verboseMessageForTextBox = "Test was unsuccessful because DNS lookup failed for Server 1's hostname.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: DNS lookup failed.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because DNS lookup failed for the Server 1 domain (hostname) address written to the device.  However, the device successfully associated with the SSID written to the device for Profile 1, and successfully obtained a DHCP lease or used static addresses per Profile 1.";
-                            break;
-
-                        case 11:
-                            verboseMessageForTextBox = "Test was unsuccessful because connection to Server 1 port 443 failed.\n";
-                            GUIstatusBar.Content = "Test unsuccessful: port 443 inaccessible.";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because the device could not establish a TCP connection to port 443 at the Server 1 domain/IP address written to the device.  However, the device successfully associated with the SSID written to the device for Profile 1, and successfully obtained a DHCP lease or used static addresses per Profile 1, and successfully performed a DNS lookup for the server's domain (hostname) address if required.";
-                            break;
-
-                        default:
-                            verboseMessageForTextBox = "Test was unsuccessful because unknown error number '" + errorResult.ToString() + "' occurred.\n";
-                            GUIstatusBar.Content = "Test unsuccessful (unknown error).";
-                            verboseMessageForMessageBox = "The device failed to connect to Server 1 via Profile 1, because unknown error number '" + errorResult.ToString() + "' occurred.";
-                            break;
-                    }
-
-                    textBoxCommunicationLog.Text += verboseMessageForTextBox;
+                    textBoxCommunicationLog.Text += "The device apparently failed to connect to the server via Profile 1, because the device did not respond, or responded with unintelligible data.\n";
+                    GUIstatusBar.Content = "Device failed to respond.";
 
                     MessageBox.Show(
-                    verboseMessageForMessageBox,
-                    "Status",
-                    MessageBoxButton.OK,
-                    MessageBoxImage.Exclamation);
-
+                        "The device apparently failed to connect to the server via Profile 1, because the device did not respond, or responded with unintelligible data.",
+                        "Status",
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Hand);
                 }
             }
-            else
+            catch (Exception e1)
             {
-                textBoxCommunicationLog.Text += "The device apparently failed to connect to the server via Profile 1, because the device did not respond, or responded with unintelligible data.\n";
-                GUIstatusBar.Content = "Device failed to respond.";
-
-                MessageBox.Show(
-                    "The device apparently failed to connect to the server via Profile 1, because the device did not respond, or responded with unintelligible data.",
-                    "Status",
-                    MessageBoxButton.OK,
-                    MessageBoxImage.Hand);
+                // A serial error other than a timeout (e.g. the device is unplugged) ends the test.
+                COMPort.CloseSerialPort();
+                awaitingResultsPopup.IsOpen = false;
+                gridWholeWindow.IsEnabled = true;
+                gridWholeWindow.Cursor = tempCursor;
+                MessageBox.Show("Exception " + e1.ToString() + ".\nOperation terminated!\n", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -399,11 +411,12 @@ namespace LordaTra
             {
                 try
                 {
-                    // A send error hides the progress bar but does not close the port.
+                    // A send error closes the port and hides the progress bar.
                     COMPort.SendSerialPort(message);
                 }
                 catch (Exception e1)
                 {
+                    COMPort.CloseSerialPort();
                     labelProgressBar2.Visibility = Visibility.Hidden;
                     progressBar2.Visibility = Visibility.Hidden;
                     gridWholeWindow.IsEnabled = true;

@@ -135,7 +135,8 @@ namespace LordaTra
         /// <summary>
         /// Sends one request (type character + body) to the device on COMPort.activeComPort and
         /// collects its reply. Returns the whole reply (length + type character + body) when its
-        /// type character is ackType or nakType, otherwise "" (no acknowledgement or no reply).
+        /// type character is ackType or nakType, otherwise "" (no acknowledgement, no reply, or a
+        /// serial error).
         /// </summary>
         internal string SendAndReceive(string typeAndBody, char ackType, char nakType)
         {
@@ -144,84 +145,93 @@ namespace LordaTra
             string content = (6 + typeAndBody.Length).ToHex() + typeAndBody;
             List<string> packetArray = NullL2Transport.CreatePackets(content);
             COMPort.OpenSerialPort(COMPort.activeComPort);
-            string resonse = "";
-            int timesDataReadReady = 0;
-            foreach (string data in packetArray)
+            try
             {
-                COMPort.SendSerialPort(data);
-                Wait(10);
-                bool ackReady = false;
-                timesDataReadReady = 0;
-                while ((!ackReady) && (timesDataReadReady < 4))
+                string resonse = "";
+                int timesDataReadReady = 0;
+                foreach (string data in packetArray)
                 {
-                    try
+                    COMPort.SendSerialPort(data);
+                    Wait(10);
+                    bool ackReady = false;
+                    timesDataReadReady = 0;
+                    while ((!ackReady) && (timesDataReadReady < 4))
                     {
-                        resonse += COMPort.ReadSerialPort();
-                        // Each packet is acked with a leading '|'; text after it is already the reply.
-                        ackReady = (resonse.Length >= 1) && (resonse.ElementAt(0).Equals('|'));
-                        if (ackReady)
+                        try
                         {
-                            resonse = resonse.Substring(1);
+                            resonse += COMPort.ReadSerialPort();
+                            // Each packet is acked with a leading '|'; text after it is already the reply.
+                            ackReady = (resonse.Length >= 1) && (resonse.ElementAt(0).Equals('|'));
+                            if (ackReady)
+                            {
+                                resonse = resonse.Substring(1);
+                            }
+                        }
+                        catch (System.TimeoutException)
+                        {
+                            timesDataReadReady ++;
                         }
                     }
-                    catch (System.TimeoutException)
+                    if (!ackReady)
                     {
-                        timesDataReadReady ++;
+                        COMPort.CloseSerialPort();
+                        return "";
                     }
                 }
-                if (!ackReady)
+                bool replyReceived = false;
+                string message = "";
+                int timesReceived = 0;
+                bool messageReady = false;
+                while (!replyReceived && timesReceived * 4 < 4)
                 {
-                    COMPort.CloseSerialPort();
-                    return "";
-                }
-            }
-            bool replyReceived = false;
-            string message = "";
-            int timesReceived = 0;
-            bool messageReady = false;
-            while (!replyReceived && timesReceived * 4 < 4)
-            {
-                timesDataReadReady = 0;
-                messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
-                while (!messageReady && timesDataReadReady < 10)
-                {
-                    try
+                    timesDataReadReady = 0;
+                    messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                    while (!messageReady && timesDataReadReady < 10)
                     {
-                        resonse += COMPort.ReadSerialPort();
-                        messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                        try
+                        {
+                            resonse += COMPort.ReadSerialPort();
+                            messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                        }
+                        catch (System.TimeoutException)
+                        {
+                            timesDataReadReady ++;
+                        }
                     }
-                    catch (System.TimeoutException)
+                    if (messageReady)
                     {
-                        timesDataReadReady ++;
-                    }
-                }
-                if (messageReady)
-                {
-                    // Ack the packet with '|' so the device sends the next one.
-                    COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
-                    message += resonse.Substring(4, 59);
-                    if (resonse.Length > 63)
-                    {
-                        resonse = resonse.Substring(63);
+                        // Ack the packet with '|' so the device sends the next one.
+                        COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
+                        message += resonse.Substring(4, 59);
+                        if (resonse.Length > 63)
+                        {
+                            resonse = resonse.Substring(63);
+                        }
+                        else
+                        {
+                            resonse = "";
+                        }
+                        replyReceived = (message.ElementAt(6).Equals(ackType) || message.ElementAt(6).Equals(nakType)) && (message.Length >= message.Substring(0, 6).FromHex());
+                        if (replyReceived)
+                        {
+                            // Trim to the declared length so padding from the last packet is dropped.
+                            message = message.Substring(0, (int)message.Substring(0, 6).FromHex());
+                        }
                     }
                     else
                     {
-                        resonse = "";
-                    }
-                    replyReceived = (message.ElementAt(6).Equals(ackType) || message.ElementAt(6).Equals(nakType)) && (message.Length >= message.Substring(0, 6).FromHex());
-                    if (replyReceived)
-                    {
-                        // Trim to the declared length so padding from the last packet is dropped.
-                        message = message.Substring(0, (int)message.Substring(0, 6).FromHex());
+                        timesReceived ++;
                     }
                 }
-                else
-                {
-                    timesReceived ++;
-                }
+                COMPort.CloseSerialPort();
+                return replyReceived ? message : "";
             }
-            COMPort.CloseSerialPort();
-            return replyReceived ? message : "";
+            catch (Exception)
+            {
+                // A serial error other than a timeout (e.g. the device is unplugged) counts as no reply.
+                COMPort.CloseSerialPort();
+                return "";
+            }
         }
 
         #endregion

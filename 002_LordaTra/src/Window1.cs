@@ -137,171 +137,186 @@ namespace LordaTra
 
 
 
-            // The request body is ')' followed by the hex lengths of the CA and client certificate
-            // files, the four CRC bytes, then the three files in the same order as the CRC input.
-            // Convert.ToChar turns each byte into one char with the same code, 0 to 255. No
-            // separate length is sent for the private key; only the total and the two certificate
-            // lengths are.
-            string xxx = ')'.ToString() 
-                + MessageLength.ToHex(cafi.Length)
-                + MessageLength.ToHex(clfi.Length)
-                + new string(certsCRC.Select(Convert.ToChar).ToArray())
-                + new string(caCert.Select(Convert.ToChar).ToArray())
-                + new string(clCert.Select(Convert.ToChar).ToArray())
-                + new string(privKey.Select(Convert.ToChar).ToArray());
-            // The added 6 makes the total cover a six-character length field, the same layout the
-            // reply is parsed with below. For example, a 1000-character body gets a prefix giving
-            // 1006.
-            xxx = MessageLength.ToHex(6 + xxx.Length) + xxx;
-
-
-            List<string> packets = NullL2Transport.CreatePackets(xxx.ToString());
-
-            // The whole window is disabled while sending. Both exits below, the early return on a
-            // missing acknowledgement and the normal end, must close the port, hide both progress
-            // bars and enable the window again.
-            gridWholeWindow.IsEnabled = false;
-            labelProgressBar1.Content = "Sending data to device...";
-            labelProgressBar3.Content = labelProgressBar1.Content;
-            labelProgressBar1.Visibility = Visibility.Visible;
-            labelProgressBar3.Visibility = Visibility.Visible;
-            progressBar1.Value = 0;
-            progressBar3.Value = 0;
-            progressBar1.Visibility = Visibility.Visible;
-            progressBar3.Visibility = Visibility.Visible;
-
-            int counter = 1;
-            string responseStr = "";
-            int attempts = 0;
-            foreach (string str in packets)
+            try
             {
-                // Send the transport packet.
-                COMPort.SendSerialPort(str);
-                // counter is post-incremented, so with 8 packets the bar shows 12 after the first
-                // and 100 after the last. The value is set before the acknowledgement for that
-                // packet arrives.
-                progressBar1.Value = (counter++ * 100) / packets.Count;
-                progressBar3.Value = progressBar1.Value;
+                // The request body is ')' followed by the hex lengths of the CA and client certificate
+                // files, the four CRC bytes, then the three files in the same order as the CRC input.
+                // Convert.ToChar turns each byte into one char with the same code, 0 to 255. No
+                // separate length is sent for the private key; only the total and the two certificate
+                // lengths are.
+                string xxx = ')'.ToString() 
+                    + MessageLength.ToHex(cafi.Length)
+                    + MessageLength.ToHex(clfi.Length)
+                    + new string(certsCRC.Select(Convert.ToChar).ToArray())
+                    + new string(caCert.Select(Convert.ToChar).ToArray())
+                    + new string(clCert.Select(Convert.ToChar).ToArray())
+                    + new string(privKey.Select(Convert.ToChar).ToArray());
+                // The added 6 makes the total cover a six-character length field, the same layout the
+                // reply is parsed with below. For example, a 1000-character body gets a prefix giving
+                // 1006.
+                xxx = MessageLength.ToHex(6 + xxx.Length) + xxx;
 
-                // Verify that the device responds with a footer
-                Wait(10);  // wait a bit to let the device respond.
-                bool bAckd = false;
-                attempts = 0;
-                // Only read timeouts use up an attempt, four per packet. Reads that return data do
-                // not.
-                while (!bAckd && attempts < 4)
+
+                List<string> packets = NullL2Transport.CreatePackets(xxx.ToString());
+
+                // The whole window is disabled while sending. Every exit below, the early return
+                // on a missing acknowledgement, the normal end and a serial error, must close the
+                // port, hide both progress bars and enable the window again.
+                gridWholeWindow.IsEnabled = false;
+                labelProgressBar1.Content = "Sending data to device...";
+                labelProgressBar3.Content = labelProgressBar1.Content;
+                labelProgressBar1.Visibility = Visibility.Visible;
+                labelProgressBar3.Visibility = Visibility.Visible;
+                progressBar1.Value = 0;
+                progressBar3.Value = 0;
+                progressBar1.Visibility = Visibility.Visible;
+                progressBar3.Visibility = Visibility.Visible;
+
+                int counter = 1;
+                string responseStr = "";
+                int attempts = 0;
+                foreach (string str in packets)
                 {
-                    try
+                    // Send the transport packet.
+                    COMPort.SendSerialPort(str);
+                    // counter is post-incremented, so with 8 packets the bar shows 12 after the first
+                    // and 100 after the last. The value is set before the acknowledgement for that
+                    // packet arrives.
+                    progressBar1.Value = (counter++ * 100) / packets.Count;
+                    progressBar3.Value = progressBar1.Value;
+
+                    // Verify that the device responds with a footer
+                    Wait(10);  // wait a bit to let the device respond.
+                    bool bAckd = false;
+                    attempts = 0;
+                    // Only read timeouts use up an attempt, four per packet. Reads that return data do
+                    // not.
+                    while (!bAckd && attempts < 4)
                     {
-                        responseStr += COMPort.ReadSerialPort();
-                        // A packet counts as acknowledged only when the buffered reply starts with
-                        // '|'. Only that '|' is stripped. Anything read after it stays in
-                        // responseStr, because it may already be the start of the device's reply
-                        // frame, and the reply loop below consumes it first.
-                        bAckd = (responseStr.Length >= 1 && (responseStr.ElementAt(0) == '|'));
-                        if (bAckd)
+                        try
                         {
-                            responseStr = responseStr.Substring(1);
+                            responseStr += COMPort.ReadSerialPort();
+                            // A packet counts as acknowledged only when the buffered reply starts with
+                            // '|'. Only that '|' is stripped. Anything read after it stays in
+                            // responseStr, because it may already be the start of the device's reply
+                            // frame, and the reply loop below consumes it first.
+                            bAckd = (responseStr.Length >= 1 && (responseStr.ElementAt(0) == '|'));
+                            if (bAckd)
+                            {
+                                responseStr = responseStr.Substring(1);
+                            }
                         }
+                        catch (System.TimeoutException) { attempts++; }
                     }
-                    catch (System.TimeoutException) { attempts++; }
-                }
-                // Without an acknowledgement the transfer stops here, and later packets are never
-                // sent.
-                if (!bAckd)
-                {
-                    COMPort.CloseSerialPort();
-                    labelProgressBar1.Visibility = Visibility.Hidden;
-                    labelProgressBar3.Visibility = Visibility.Hidden;
-                    progressBar1.Visibility = Visibility.Hidden;
-                    progressBar3.Visibility = Visibility.Hidden;
-                    gridWholeWindow.IsEnabled = true;
-                    textBoxCommunicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
-                    GUIstatusBar.Content = "Device failed to respond.";
-                    MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                    return;
-                }
-            }
-            // Retrieve response from the device
-            bool responseIsAck = false;
-            bool responseIsNak = false;
-            string actualResponse = "";
-            int responseAttempts = 0;
-            bool responseBAckd = false;
-            // responseAttempts * 4 < 5 holds only for 0 and 1. So at most two rounds without a
-            // complete frame are allowed before giving up. Rounds that do receive a frame are not
-            // counted.
-            while (!(responseIsAck || responseIsNak) && (responseAttempts * 4 < 5))
-            {
-                attempts = 0;
-                // A frame counts as received when ValidateNullL2TransportLayer returns false.
-                // Checking before any read lets bytes left over from the last packet
-                // acknowledgement be used without waiting on the port.
-                responseBAckd = !NullL2Transport.ValidateNullL2TransportLayer(responseStr);
-                // Verify that the device responds with a start-of-transport footer
-                while (!responseBAckd && attempts < 4)
-                {
-                    try
+                    // Without an acknowledgement the transfer stops here, and later packets are never
+                    // sent.
+                    if (!bAckd)
                     {
-                        responseStr += COMPort.ReadSerialPort();
-                        responseBAckd = !NullL2Transport.ValidateNullL2TransportLayer(responseStr);
+                        COMPort.CloseSerialPort();
+                        labelProgressBar1.Visibility = Visibility.Hidden;
+                        labelProgressBar3.Visibility = Visibility.Hidden;
+                        progressBar1.Visibility = Visibility.Hidden;
+                        progressBar3.Visibility = Visibility.Hidden;
+                        gridWholeWindow.IsEnabled = true;
+                        textBoxCommunicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
+                        GUIstatusBar.Content = "Device failed to respond.";
+                        MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
                     }
-                    catch (System.TimeoutException) { attempts++; }
                 }
-                if (responseBAckd)
+                // Retrieve response from the device
+                bool responseIsAck = false;
+                bool responseIsNak = false;
+                string actualResponse = "";
+                int responseAttempts = 0;
+                bool responseBAckd = false;
+                // responseAttempts * 4 < 5 holds only for 0 and 1. So at most two rounds without a
+                // complete frame are allowed before giving up. Rounds that do receive a frame are not
+                // counted.
+                while (!(responseIsAck || responseIsNak) && (responseAttempts * 4 < 5))
                 {
-                    // Each received frame is acknowledged with '|' (ASCII 124), the same byte the
-                    // device uses to acknowledge each sent packet.
-                    COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
-                    // Each frame is taken as 63 characters. Characters 4 to 62, the 59 payload
-                    // characters, are appended here. Anything past 63 characters is kept as the
-                    // start of the next frame.
-                    actualResponse = actualResponse + responseStr.Substring(4, 59);
-                    if (responseStr.Length > 63)
+                    attempts = 0;
+                    // A frame counts as received when ValidateNullL2TransportLayer returns false.
+                    // Checking before any read lets bytes left over from the last packet
+                    // acknowledgement be used without waiting on the port.
+                    responseBAckd = !NullL2Transport.ValidateNullL2TransportLayer(responseStr);
+                    // Verify that the device responds with a start-of-transport footer
+                    while (!responseBAckd && attempts < 4)
                     {
-                        responseStr = responseStr.Substring(63); // "|" + 62 bytes of data => "|" + 59 bytes payload + 2 bytes CRC + "\0\0"
+                        try
+                        {
+                            responseStr += COMPort.ReadSerialPort();
+                            responseBAckd = !NullL2Transport.ValidateNullL2TransportLayer(responseStr);
+                        }
+                        catch (System.TimeoutException) { attempts++; }
+                    }
+                    if (responseBAckd)
+                    {
+                        // Each received frame is acknowledged with '|' (ASCII 124), the same byte the
+                        // device uses to acknowledge each sent packet.
+                        COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
+                        // Each frame is taken as 63 characters. Characters 4 to 62, the 59 payload
+                        // characters, are appended here. Anything past 63 characters is kept as the
+                        // start of the next frame.
+                        actualResponse = actualResponse + responseStr.Substring(4, 59);
+                        if (responseStr.Length > 63)
+                        {
+                            responseStr = responseStr.Substring(63); // "|" + 62 bytes of data => "|" + 59 bytes payload + 2 bytes CRC + "\0\0"
+                        }
+                        else
+                        {
+                            responseStr = "";
+                        }
+                        // Check the response
+                        responseIsAck = ((actualResponse.ElementAt(6) == ')') && (actualResponse.Length >= MessageLength.FromHex(actualResponse.Substring(0, 6))));
+                        responseIsNak = ((actualResponse.ElementAt(6) == '9') && (actualResponse.Length >= MessageLength.FromHex(actualResponse.Substring(0, 6))));
+                        if (responseIsAck || responseIsNak)
+                        {
+                            // Characters past the declared length, left over from the last frame, are
+                            // dropped.
+                            actualResponse = actualResponse.Substring(0, (int)(MessageLength.FromHex(actualResponse.Substring(0, 6))));
+                        }
                     }
                     else
                     {
-                        responseStr = "";
+                        responseAttempts++;
                     }
-                    // Check the response
-                    responseIsAck = ((actualResponse.ElementAt(6) == ')') && (actualResponse.Length >= MessageLength.FromHex(actualResponse.Substring(0, 6))));
-                    responseIsNak = ((actualResponse.ElementAt(6) == '9') && (actualResponse.Length >= MessageLength.FromHex(actualResponse.Substring(0, 6))));
-                    if (responseIsAck || responseIsNak)
-                    {
-                        // Characters past the declared length, left over from the last frame, are
-                        // dropped.
-                        actualResponse = actualResponse.Substring(0, (int)(MessageLength.FromHex(actualResponse.Substring(0, 6))));
-                    }
+                }
+                COMPort.CloseSerialPort();
+                labelProgressBar1.Visibility = Visibility.Hidden;
+                labelProgressBar3.Visibility = Visibility.Hidden;
+                progressBar1.Visibility = Visibility.Hidden;
+                progressBar3.Visibility = Visibility.Hidden;
+                gridWholeWindow.IsEnabled = true;
+                if (responseIsAck)
+                {
+                    textBoxCommunicationLog.Text += "The device reported that the certificate was loaded successfully.";
+                    GUIstatusBar.Content = "Certificates & private key written OK.";
+                }
+                else if (responseIsNak)
+                {
+                    textBoxCommunicationLog.Text += "The device reported that loading the certificate FAILED.\n";
+                    GUIstatusBar.Content = "Device reported failure.";
+                    MessageBox.Show("The device reported that loading the certificate FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else
                 {
-                    responseAttempts++;
+                    textBoxCommunicationLog.Text += "Loading the certificate has apparently FAILED, because the device did not respond, or responded with unintelligible data.\n";
+                    GUIstatusBar.Content = "Device failed to respond.";
+                    MessageBox.Show("Loading the certificate has apparently FAILED, because the device did not respond, or responded with unintelligible data.", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
-            COMPort.CloseSerialPort();
-            labelProgressBar1.Visibility = Visibility.Hidden;
-            labelProgressBar3.Visibility = Visibility.Hidden;
-            progressBar1.Visibility = Visibility.Hidden;
-            progressBar3.Visibility = Visibility.Hidden;
-            gridWholeWindow.IsEnabled = true;
-            if (responseIsAck)
+            catch (Exception e1)
             {
-                textBoxCommunicationLog.Text += "The device reported that the certificate was loaded successfully.";
-                GUIstatusBar.Content = "Certificates & private key written OK.";
-            }
-            else if (responseIsNak)
-            {
-                textBoxCommunicationLog.Text += "The device reported that loading the certificate FAILED.\n";
-                GUIstatusBar.Content = "Device reported failure.";
-                MessageBox.Show("The device reported that loading the certificate FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            else
-            {
-                textBoxCommunicationLog.Text += "Loading the certificate has apparently FAILED, because the device did not respond, or responded with unintelligible data.\n";
-                GUIstatusBar.Content = "Device failed to respond.";
-                MessageBox.Show("Loading the certificate has apparently FAILED, because the device did not respond, or responded with unintelligible data.", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
+                // A serial error other than a timeout (e.g. the device is unplugged) ends the
+                // transfer the same way as a missing acknowledgement.
+                COMPort.CloseSerialPort();
+                labelProgressBar1.Visibility = Visibility.Hidden;
+                labelProgressBar3.Visibility = Visibility.Hidden;
+                progressBar1.Visibility = Visibility.Hidden;
+                progressBar3.Visibility = Visibility.Hidden;
+                gridWholeWindow.IsEnabled = true;
+                MessageBox.Show("Exception " + e1.ToString() + ".\nOperation terminated!\n", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 

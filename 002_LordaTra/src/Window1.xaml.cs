@@ -38,177 +38,192 @@ namespace LordaTra
             // The port is opened only after the connection check and version gate have passed.
             // Every exit below closes it again.
             COMPort.OpenSerialPort(COMPort.activeComPort);
-            WriteConfig xml = CreateWriteConfigFromScreen();
-            string xmlString = xml.CreateWriteConfigXML();
             try
             {
-                // The XML is re-serialized only to format it for the log and the packets. If
-                // parsing fails, the unformatted string is still sent.
-                xmlString = XElement.Parse(xmlString).ToString();
-            }
-            catch (XmlException e1)
-            {
-                textBoxCommunicationLog.Text += "Problem with formating text in Request Pane: " + e1;
-            }
-            textBoxCommunicationLog.Text += "Attempting to send the following data to the device:\n";
-            // '!' is the type code of a write-configuration request. The success reply uses the
-            // same character.
-            string content = '!'.ToString() + xmlString;
-            // Prefix the frame with its total length as hex. The count includes the 6 length
-            // characters themselves, so a 100-character body gives a declared length of 106. The
-            // reply parser reads this field back as the first 6 characters.
-            content = (6 + content.Length).ToHex() + content;
-            List<string> packetArray = NullL2Transport.CreatePackets(content);
-            // The whole window is disabled during the transfer. Both the no-ack path and the final
-            // path re-enable it and hide the progress bars.
-            gridWholeWindow.IsEnabled = false;
-            labelProgressBar1.Content = "Sending data to device...";
-            this.labelProgressBar3.Content = this.labelProgressBar1.Content;
-            labelProgressBar1.Visibility = Visibility.Visible;
-            labelProgressBar3.Visibility = Visibility.Visible;
-            progressBar1.Value = 0;
-            progressBar3.Value = 0;
-            progressBar1.Visibility = Visibility.Visible;
-            progressBar3.Visibility = Visibility.Visible;
-            int i = 1;
-            string resonse = "";
-            int timesDataReadReady = 0;
-            foreach (string data in packetArray)
-            {
-                // Skip the 4-character transport header so the log shows only payload text.
-                textBoxCommunicationLog.Text += data.ToString().Substring(4);
-                COMPort.SendSerialPort(data);
-                // Progress is the share of packets sent so far. For example, with 8 packets the
-                // bar steps 12, 25, 37 and so on up to 100.
-                progressBar1.Value = (i++ * 100) / packetArray.Count;
-                this.progressBar3.Value = progressBar1.Value;
-                // The short pause runs through ExecuteWait, so the window keeps repainting while
-                // the device handles the packet.
-                Wait(10);
-                bool ackReady = false;
-                timesDataReadReady = 0;
-                while ((!ackReady) && (timesDataReadReady < 4))
+                WriteConfig xml = CreateWriteConfigFromScreen();
+                string xmlString = xml.CreateWriteConfigXML();
+                try
                 {
-                    try
+                    // The XML is re-serialized only to format it for the log and the packets. If
+                    // parsing fails, the unformatted string is still sent.
+                    xmlString = XElement.Parse(xmlString).ToString();
+                }
+                catch (XmlException e1)
+                {
+                    textBoxCommunicationLog.Text += "Problem with formating text in Request Pane: " + e1;
+                }
+                textBoxCommunicationLog.Text += "Attempting to send the following data to the device:\n";
+                // '!' is the type code of a write-configuration request. The success reply uses the
+                // same character.
+                string content = '!'.ToString() + xmlString;
+                // Prefix the frame with its total length as hex. The count includes the 6 length
+                // characters themselves, so a 100-character body gives a declared length of 106. The
+                // reply parser reads this field back as the first 6 characters.
+                content = (6 + content.Length).ToHex() + content;
+                List<string> packetArray = NullL2Transport.CreatePackets(content);
+                // The whole window is disabled during the transfer. Both the no-ack path and the final
+                // path re-enable it and hide the progress bars.
+                gridWholeWindow.IsEnabled = false;
+                labelProgressBar1.Content = "Sending data to device...";
+                this.labelProgressBar3.Content = this.labelProgressBar1.Content;
+                labelProgressBar1.Visibility = Visibility.Visible;
+                labelProgressBar3.Visibility = Visibility.Visible;
+                progressBar1.Value = 0;
+                progressBar3.Value = 0;
+                progressBar1.Visibility = Visibility.Visible;
+                progressBar3.Visibility = Visibility.Visible;
+                int i = 1;
+                string resonse = "";
+                int timesDataReadReady = 0;
+                foreach (string data in packetArray)
+                {
+                    // Skip the 4-character transport header so the log shows only payload text.
+                    textBoxCommunicationLog.Text += data.ToString().Substring(4);
+                    COMPort.SendSerialPort(data);
+                    // Progress is the share of packets sent so far. For example, with 8 packets the
+                    // bar steps 12, 25, 37 and so on up to 100.
+                    progressBar1.Value = (i++ * 100) / packetArray.Count;
+                    this.progressBar3.Value = progressBar1.Value;
+                    // The short pause runs through ExecuteWait, so the window keeps repainting while
+                    // the device handles the packet.
+                    Wait(10);
+                    bool ackReady = false;
+                    timesDataReadReady = 0;
+                    while ((!ackReady) && (timesDataReadReady < 4))
                     {
-                        resonse += COMPort.ReadSerialPort();
-                        // The device acks each packet with a leading '|'. Reading continues until
-                        // that character arrives or four reads time out.
-                        ackReady = (resonse.Length >= 1) && (resonse.ElementAt(0).Equals('|'));
-                        if (ackReady)
+                        try
                         {
-                            // Only the ack character is removed. Any text after it is already part
-                            // of the device's reply and stays buffered for the reply loop below.
-                            resonse = resonse.Substring(1);
+                            resonse += COMPort.ReadSerialPort();
+                            // The device acks each packet with a leading '|'. Reading continues until
+                            // that character arrives or four reads time out.
+                            ackReady = (resonse.Length >= 1) && (resonse.ElementAt(0).Equals('|'));
+                            if (ackReady)
+                            {
+                                // Only the ack character is removed. Any text after it is already part
+                                // of the device's reply and stays buffered for the reply loop below.
+                                resonse = resonse.Substring(1);
+                            }
+                        }
+                        catch (System.TimeoutException)
+                        {
+                            timesDataReadReady ++;
                         }
                     }
-                    catch (System.TimeoutException)
+                    if (!ackReady)
                     {
-                        timesDataReadReady ++;
+                        // If any packet goes unacknowledged, the rest are not sent. The port is closed
+                        // and the UI is restored before reporting.
+                        COMPort.CloseSerialPort();
+                        labelProgressBar1.Visibility = Visibility.Hidden;
+                        labelProgressBar3.Visibility = Visibility.Hidden;
+                        progressBar1.Visibility = Visibility.Hidden;
+                        progressBar3.Visibility = Visibility.Hidden;
+                        gridWholeWindow.IsEnabled = true;
+                        textBoxCommunicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
+                        GUIstatusBar.Content = "Device failed to respond.";
+                        MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        return;
                     }
                 }
-                if (!ackReady)
+                bool okReceived = false;
+                bool failReceived = false;
+                string message = "";
+                int timesReceived = 0;
+                bool messageReady = false;
+                // Because timesReceived * 4 < 4 only holds while timesReceived is 0, a single round
+                // with no complete packet ends the wait for a reply.
+                while (!(okReceived | failReceived) && timesReceived * 4 < 4)
                 {
-                    // If any packet goes unacknowledged, the rest are not sent. The port is closed
-                    // and the UI is restored before reporting.
-                    COMPort.CloseSerialPort();
-                    labelProgressBar1.Visibility = Visibility.Hidden;
-                    labelProgressBar3.Visibility = Visibility.Hidden;
-                    progressBar1.Visibility = Visibility.Hidden;
-                    progressBar3.Visibility = Visibility.Hidden;
-                    gridWholeWindow.IsEnabled = true;
-                    textBoxCommunicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
-                    GUIstatusBar.Content = "Device failed to respond.";
-                    MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    return;
-                }
-            }
-            bool okReceived = false;
-            bool failReceived = false;
-            string message = "";
-            int timesReceived = 0;
-            bool messageReady = false;
-            // Because timesReceived * 4 < 4 only holds while timesReceived is 0, a single round
-            // with no complete packet ends the wait for a reply.
-            while (!(okReceived | failReceived) && timesReceived * 4 < 4)
-            {
-                timesDataReadReady = 0;
-                // A false result from ValidateNullL2TransportLayer is taken to mean a whole packet
-                // is buffered. Bytes left over after the last ack may already hold one, so they
-                // are checked before reading again.
-                messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
-                while (!messageReady && timesDataReadReady < 10)
-                {
-                    try
+                    timesDataReadReady = 0;
+                    // A false result from ValidateNullL2TransportLayer is taken to mean a whole packet
+                    // is buffered. Bytes left over after the last ack may already hold one, so they
+                    // are checked before reading again.
+                    messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                    while (!messageReady && timesDataReadReady < 10)
                     {
-                        resonse += COMPort.ReadSerialPort();
-                        messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                        try
+                        {
+                            resonse += COMPort.ReadSerialPort();
+                            messageReady = !NullL2Transport.ValidateNullL2TransportLayer(resonse);
+                        }
+                        catch (System.TimeoutException)
+                        {
+                            timesDataReadReady ++;
+                        }
                     }
-                    catch (System.TimeoutException)
+                    if (messageReady)
                     {
-                        timesDataReadReady ++;
-                    }
-                }
-                if (messageReady)
-                {
-                    // Byte 124 is '|', the same character the device sends as its ack. Each
-                    // received packet is acknowledged this way so the device sends the next one.
-                    COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
-                    // Each received packet is a 4-character transport header plus 59 payload
-                    // characters, 63 in all. Only the payload is appended to the reassembled
-                    // message.
-                    message += resonse.Substring(4, 59);
-                    // Anything beyond the 63 characters just consumed belongs to the next packet,
-                    // so it is kept instead of being dropped.
-                    if (resonse.Length > 63)
-                    {
-                        resonse = resonse.Substring(63);
+                        // Byte 124 is '|', the same character the device sends as its ack. Each
+                        // received packet is acknowledged this way so the device sends the next one.
+                        COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
+                        // Each received packet is a 4-character transport header plus 59 payload
+                        // characters, 63 in all. Only the payload is appended to the reassembled
+                        // message.
+                        message += resonse.Substring(4, 59);
+                        // Anything beyond the 63 characters just consumed belongs to the next packet,
+                        // so it is kept instead of being dropped.
+                        if (resonse.Length > 63)
+                        {
+                            resonse = resonse.Substring(63);
+                        }
+                        else
+                        {
+                            resonse = "";
+                        }
+                        // A reply is complete once the text holds at least the length declared in its
+                        // first 6 hex characters. The character at index 6 is the type: '!' means the
+                        // write succeeded and '1' means it failed. Any other type keeps the loop
+                        // reading.
+                        okReceived = ((message.ElementAt(6).Equals('!')) && (message.Length >= message.Substring(0, 6).FromHex()));
+                        failReceived = ((message.ElementAt(6).Equals('1')) && (message.Length >= message.Substring(0, 6).FromHex()));
+                        if ((okReceived) || (failReceived))
+                        {
+                            // Trim to the declared length so padding from the last packet is dropped.
+                            message = message.Substring(0, (int)message.Substring(0, 6).FromHex());
+                        }
                     }
                     else
                     {
-                        resonse = "";
-                    }
-                    // A reply is complete once the text holds at least the length declared in its
-                    // first 6 hex characters. The character at index 6 is the type: '!' means the
-                    // write succeeded and '1' means it failed. Any other type keeps the loop
-                    // reading.
-                    okReceived = ((message.ElementAt(6).Equals('!')) && (message.Length >= message.Substring(0, 6).FromHex()));
-                    failReceived = ((message.ElementAt(6).Equals('1')) && (message.Length >= message.Substring(0, 6).FromHex()));
-                    if ((okReceived) || (failReceived))
-                    {
-                        // Trim to the declared length so padding from the last packet is dropped.
-                        message = message.Substring(0, (int)message.Substring(0, 6).FromHex());
+                        timesReceived ++;
                     }
                 }
-                else
+                COMPort.CloseSerialPort();
+                labelProgressBar1.Visibility = Visibility.Hidden;
+                labelProgressBar3.Visibility = Visibility.Hidden;
+                progressBar1.Visibility = Visibility.Hidden;
+                progressBar3.Visibility = Visibility.Hidden;
+                gridWholeWindow.IsEnabled = true;
+                // Success only shows a status message, while failure and no reply also show a message
+                // box.
+                if (okReceived)
                 {
-                    timesReceived ++;
+                    textBoxCommunicationLog.Text += "\nThe device reported that configuration was performed successfully.\n";
+                    GUIstatusBar.Content = "Configuration written OK.";
+                    return;
                 }
+                if (failReceived)
+                {
+                    textBoxCommunicationLog.Text += "The device reported that configuration FAILED.\n";
+                    GUIstatusBar.Content = "Write configuration failed.";
+                    MessageBox.Show("The device reported that configuration FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
+                textBoxCommunicationLog.Text += "\nConfiguration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).\n";
+                GUIstatusBar.Content = "Device failed to respond.";
+                MessageBox.Show("Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
-            COMPort.CloseSerialPort();
-            labelProgressBar1.Visibility = Visibility.Hidden;
-            labelProgressBar3.Visibility = Visibility.Hidden;
-            progressBar1.Visibility = Visibility.Hidden;
-            progressBar3.Visibility = Visibility.Hidden;
-            gridWholeWindow.IsEnabled = true;
-            // Success only shows a status message, while failure and no reply also show a message
-            // box.
-            if (okReceived)
+            catch (Exception e1)
             {
-                textBoxCommunicationLog.Text += "\nThe device reported that configuration was performed successfully.\n";
-                GUIstatusBar.Content = "Configuration written OK.";
-                return;
+                // A serial error other than a timeout (e.g. the device is unplugged) ends the
+                // write the same way as a missing acknowledgement.
+                COMPort.CloseSerialPort();
+                labelProgressBar1.Visibility = Visibility.Hidden;
+                labelProgressBar3.Visibility = Visibility.Hidden;
+                progressBar1.Visibility = Visibility.Hidden;
+                progressBar3.Visibility = Visibility.Hidden;
+                gridWholeWindow.IsEnabled = true;
+                MessageBox.Show("Exception " + e1.ToString() + ".\nOperation terminated!\n", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
-            if (failReceived)
-            {
-                textBoxCommunicationLog.Text += "The device reported that configuration FAILED.\n";
-                GUIstatusBar.Content = "Write configuration failed.";
-                MessageBox.Show("The device reported that configuration FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
-                return;
-            }
-            textBoxCommunicationLog.Text += "\nConfiguration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).\n";
-            GUIstatusBar.Content = "Device failed to respond.";
-            MessageBox.Show("Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data (or no data at all).", "Status", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         private WriteConfig CreateWriteConfigFromScreen()

@@ -1054,7 +1054,7 @@ namespace LordaTra
             else
             {
                 // Format incorrect, replace with something usable.
-                factoryConfigContent.mgmtSystemAddress = "10.16.33.236";
+                factoryConfigContent.mgmtSystemAddress1 = "10.16.33.236";
                 hasError |= caution;
             }
 
@@ -1463,6 +1463,12 @@ namespace LordaTra
                 hasError = true;
             }
 
+            if (isNuvotonClock() && comboBoxNuvotonPartNumber.SelectedIndex < 0)
+            {
+                alert += "- Part Number\n";
+                hasError = true;
+            }
+
             if (isNuvotonClock() && (PLACEHOLDER_GUI_TEXT == (String)labelFirmwarePackage.Content))
             {
                 alert += "- Firmware Package\n";
@@ -1766,252 +1772,267 @@ namespace LordaTra
             progressBar1.Value = 0;
             progressBar1.Visibility = Visibility.Visible;
 
-            // Send packets
-            int i = 1;
-            string inBucket = "";
-            int timeout = 0;
-            foreach (string s in requestMessagePackets)
+            try
             {
-                COMPort.SendSerialPort(s);
-                progressBar1.Value = (i++ * 100) / requestMessagePackets.Count;
-
-                // send next set in 10
-                Wait(10);
-
-                // await ack that it has received it OR some number of retries before failure is acknowledged.
-                bool hasAckByte = false;
-                timeout = 0;
-                while ((!hasAckByte) && (timeout < 4))
+                // Send packets
+                int i = 1;
+                string inBucket = "";
+                int timeout = 0;
+                foreach (string s in requestMessagePackets)
                 {
-                    // Handle timeout
-                    try
+                    COMPort.SendSerialPort(s);
+                    progressBar1.Value = (i++ * 100) / requestMessagePackets.Count;
+
+                    // send next set in 10
+                    Wait(10);
+
+                    // await ack that it has received it OR some number of retries before failure is acknowledged.
+                    bool hasAckByte = false;
+                    timeout = 0;
+                    while ((!hasAckByte) && (timeout < 4))
                     {
-                        inBucket += COMPort.ReadSerialPort();
-                        // If we get an ack, remove it so we don't have to deal with it.
-                        hasAckByte = ((inBucket.Length >= 1) && (inBucket.ElementAt(0).Equals('|')));
-                        if (hasAckByte)
+                        // Handle timeout
+                        try
                         {
-                            inBucket = inBucket.Substring(1);
+                            inBucket += COMPort.ReadSerialPort();
+                            // If we get an ack, remove it so we don't have to deal with it.
+                            hasAckByte = ((inBucket.Length >= 1) && (inBucket.ElementAt(0).Equals('|')));
+                            if (hasAckByte)
+                            {
+                                inBucket = inBucket.Substring(1);
+                            }
+                        }
+                        catch (TimeoutException)
+                        {
+                            timeout++;
                         }
                     }
-                    catch (TimeoutException)
+
+                    // No ack? No success!
+                    if (!hasAckByte)
                     {
-                        timeout++;
+                        COMPort.CloseSerialPort();
+
+                        // No need to fail if we're going to overwrite this either.
+                        gridWholeWindow.IsEnabled = true;
+                        labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
+                        labelProgressBar.Content = "FAIL";
+                        progressBar1.Visibility = Visibility.Hidden;
+
+                        // And report
+                        MustangDevice.communicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
+                        MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+
+                        if (isNuvotonClock())
+                        {
+                            TextBoxNuvotonSerialNumber.Focus();
+                        }
+                        else
+                        {
+                            textBoxMacAddress.Focus();
+                        }
+
+                        return false;
                     }
                 }
 
-                // No ack? No success!
-                if (!hasAckByte)
+                // Read successive messages from the port until
+                // 1)We get a reply success message, or
+                // 2)We get a reply failure message, or
+                // 3)We get a time-out
+                bool messageIsValid = false;
+                bool messageIsFail = false;
+                string outBucket = "";
+                int retriesAvailable = 0;
+                bool hasByte;
+
+                while (!(messageIsValid | messageIsFail) && ((retriesAvailable * 4) < 25))
                 {
-                    COMPort.CloseSerialPort();
 
-                    // No need to fail if we're going to overwrite this either.
-                    gridWholeWindow.IsEnabled = true;
-                    labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
-                    labelProgressBar.Content = "FAIL";
-                    progressBar1.Visibility = Visibility.Hidden;
+                    timeout = 0;
+                    hasByte = !NullL2Transport.ValidateNullL2TransportLayer(inBucket);
+                    while ((!hasByte) && (timeout < 4))
+                    {
+                        // Handle timeout
+                        try
+                        {
+                            inBucket += COMPort.ReadSerialPort();
+                            hasByte = (!NullL2Transport.ValidateNullL2TransportLayer(inBucket));
+                        }
+                        catch (TimeoutException)
+                        {
+                            timeout++;
+                        }
+                    }
 
-                    // And report
-                    MustangDevice.communicationLog.Text += "Data could not be sent to the device, because the device failed to respond.\n";
-                    MessageBox.Show("Data could not be sent to the device, because the device failed to respond.", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                    // If we do not get a time out, then handle the ack, all characters in the Transport Layer, and reset the count.
+                    if (hasByte)
+                    {
+                        // Send back ack byte to device indicating that we've gotten their Null L2 Transport packet
+                        COMPort.SendSerialPort(System.Text.Encoding.ASCII.GetString(new byte[1] { (byte)'|' }));
 
+                        // Add this Transport packet to the composite packet
+                        outBucket += inBucket.Substring(4, 59);
+                        if (inBucket.Length > 63)
+                        {
+                            inBucket = inBucket.Substring(63);
+                        }
+                        else
+                        {
+                            inBucket = "";
+                        }
+
+                        // No need to do this inside the while loop since it's simple boolean
+                        messageIsValid = ((outBucket.ElementAt(6).Equals('&')) && (outBucket.Length >= MessageLength.FromHex(outBucket.Substring(0, 6))));
+                        messageIsFail = ((outBucket.ElementAt(6).Equals('6')) && (outBucket.Length >= MessageLength.FromHex(outBucket.Substring(0, 6))));
+
+                        // After it's got a whole packet, cut off any accidental extra characters
+                        if (messageIsValid | messageIsFail)
+                        {
+                            outBucket = outBucket.Substring(0, (int)MessageLength.FromHex(outBucket.Substring(0, 6)));
+                        }
+                    }
+                    else
+                    {
+                        retriesAvailable++;
+                    }
+                }
+
+                COMPort.CloseSerialPort();
+
+                // We don't need the progress meter anymore
+                progressBar1.Visibility = Visibility.Hidden;
+                gridWholeWindow.IsEnabled = true;
+
+                if (messageIsValid)
+                {
+                    // Archive the factory configuration data locally
+                    string _fileheader = "";
+                    _fileheader += "\"" + "Customer Order Number" + "\",";
+                    _fileheader += "\"" + "Device Type" + "\",";
+                    _fileheader += "\"" + "Wired MAC Address" + "\",";
+                    _fileheader += "\"" + "Wireless MAC Address" + "\",";
+                    _fileheader += "\"" + "SSID" + "\",";
+                    _fileheader += "\"" + "Wireless Security Type" + "\",";
+                    _fileheader += "\"" + "Wireless Security Mode" + "\",";
+                    _fileheader += "\"" + "Wireless Security Key" + "\",";
+                    _fileheader += "\"" + "Radius" + "\",";
+                    _fileheader += "\"" + "Radius ID" + "\",";
+                    _fileheader += "\"" + "Radius Password" + "\",";
+                    _fileheader += "\"" + "Management System Address" + "\",";
+                    _fileheader += "\"" + "Part Number" + "\",";
+                    _fileheader += "\"" + "Serial Number" + "\"";
+                    _fileheader += "\n";
+
+                    string _filecontent = "";
+                    _filecontent += "\"" + textBlockCustomerOrderNumber.Text + "\",";
+                    _filecontent += "\"" + ((fc.protocolVersion == "3" || fc.protocolVersion == "4") ? fc.clockType : fc.sensorType) + "\",";
+                    _filecontent += "\"" + fc.wiredMACaddress + "\",";
+                    _filecontent += "\"" + fc.wirelessMACaddress + "\",";
+                    _filecontent += "\"" + fc.wireless1SSID + "\",";
+                    _filecontent += "\"" + fc.wireless1SecurityType + "\",";
+                    _filecontent += "\"" + fc.wireless1SecurityMode + "\",";
+                    _filecontent += "\"" + fc.wireless1SecurityKey + "\",";
+                    _filecontent += "\"" + fc.wireless1SecurityRadius + "\",";
+                    _filecontent += "\"" + fc.wireless1SecurityRadiusId + "\",";
+                    _filecontent += "\"" + fc.wireless1SecurityRadiusPassword + "\",";
+                    _filecontent += "\"" + ((fc.protocolVersion == "3" || fc.protocolVersion == "4") ? fc.mgmtSystemAddress1 : fc.mgmtSystemAddress) + "\",";
+                    _filecontent += "\"" + fc.partNumber + "\",";
+                    _filecontent += "\"" + fc.serialNumber + "\"";
+                    _filecontent += "\n";
+
+                    string _target = "c:\\Fenteria Wireless";
+                    System.IO.Directory.CreateDirectory(_target);
+
+                    if (!System.IO.File.Exists(_target + "\\FactoryConfigLog.csv"))
+                    {
+                        // Add a file header
+                        System.IO.File.WriteAllText(_target + "\\FactoryConfigLog.csv", _fileheader);
+                    }
+
+                    // Add factory config data
+                    System.IO.File.AppendAllText(_target + "\\FactoryConfigLog.csv", _filecontent);
+
+                    // Report
+                    MustangDevice.communicationLog.Text += "The device reported that configuration was performed successfully.\n";
+                    labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkGreen;
+                    labelProgressBar.Content = "Pass\n" + labelMacAddress.Content;
                     if (isNuvotonClock())
                     {
+                        TextBoxNuvotonSerialNumber.Clear();
+                        TextBoxNuvotonWiFiMAC.Clear();
                         TextBoxNuvotonSerialNumber.Focus();
                     }
                     else
                     {
+                        textBoxMacAddress.Clear();
                         textBoxMacAddress.Focus();
                     }
 
-                    return false;
-                }
-            }
-
-            // Read successive messages from the port until
-            // 1)We get a reply success message, or
-            // 2)We get a reply failure message, or
-            // 3)We get a time-out
-            bool messageIsValid = false;
-            bool messageIsFail = false;
-            string outBucket = "";
-            int retriesAvailable = 0;
-            bool hasByte;
-
-            while (!(messageIsValid | messageIsFail) && ((retriesAvailable * 4) < 25))
-            {
-
-                timeout = 0;
-                hasByte = !NullL2Transport.ValidateNullL2TransportLayer(inBucket);
-                while ((!hasByte) && (timeout < 4))
-                {
-                    // Handle timeout
-                    try
+                    // 3.x send the new URL settings to Popup window's GUI to be saved
+                    if ((fc.protocolVersion == "3") || (fc.protocolVersion == "4"))
                     {
-                        inBucket += COMPort.ReadSerialPort();
-                        hasByte = (!NullL2Transport.ValidateNullL2TransportLayer(inBucket));
+                        ((Window1)((Window3)Owner).Owner).textBoxServer1IpAddress.Text = fc.mgmtSystemAddress1;
+                        ((Window1)((Window3)Owner).Owner).textBoxServer2IpAddress.Text = fc.mgmtSystemAddress2;
                     }
-                    catch (TimeoutException)
-                    {
-                        timeout++;
-                    }
+
+                    rev = true;
                 }
-
-                // If we do not get a time out, then handle the ack, all characters in the Transport Layer, and reset the count.
-                if (hasByte)
+                else if (messageIsFail)
                 {
-                    // Send back ack byte to device indicating that we've gotten their Null L2 Transport packet
-                    COMPort.SendSerialPort(System.Text.Encoding.ASCII.GetString(new byte[1] { (byte)'|' }));
-
-                    // Add this Transport packet to the composite packet
-                    outBucket += inBucket.Substring(4, 59);
-                    if (inBucket.Length > 63)
+                    MustangDevice.communicationLog.Text += "The device reported that configuration FAILED.\n";
+                    MessageBox.Show("The device reported that configuration FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Stop);
+                    labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
+                    labelProgressBar.Content = "FAIL";
+                    if (isNuvotonClock())
                     {
-                        inBucket = inBucket.Substring(63);
+                        TextBoxNuvotonSerialNumber.Clear();
+                        TextBoxNuvotonWiFiMAC.Clear();
+                        TextBoxNuvotonSerialNumber.Focus();
                     }
                     else
                     {
-                        inBucket = "";
+                        textBoxMacAddress.Clear();
+                        textBoxMacAddress.Focus();
                     }
 
-                    // No need to do this inside the while loop since it's simple boolean
-                    messageIsValid = ((outBucket.ElementAt(6).Equals('&')) && (outBucket.Length >= MessageLength.FromHex(outBucket.Substring(0, 6))));
-                    messageIsFail = ((outBucket.ElementAt(6).Equals('6')) && (outBucket.Length >= MessageLength.FromHex(outBucket.Substring(0, 6))));
-
-                    // After it's got a whole packet, cut off any accidental extra characters
-                    if (messageIsValid | messageIsFail)
+                    rev = false;
+                }
+                else
+                {
+                    MustangDevice.communicationLog.Text += "Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data.\n";
+                    MessageBox.Show("Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data.", "Status", MessageBoxButton.OK, MessageBoxImage.Stop);
+                    labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
+                    labelProgressBar.Content = "FAIL";
+                    if (isNuvotonClock())
                     {
-                        outBucket = outBucket.Substring(0, (int)MessageLength.FromHex(outBucket.Substring(0, 6)));
+                        TextBoxNuvotonSerialNumber.Clear();
+                        TextBoxNuvotonWiFiMAC.Clear();
+                        TextBoxNuvotonSerialNumber.Focus();
                     }
+                    else
+                    {
+                        textBoxMacAddress.Clear();
+                        textBoxMacAddress.Focus();
+                    }
+
+                    rev = false;
                 }
-                else
-                {
-                    retriesAvailable++;
-                }
+
+                return rev;
             }
-
-            COMPort.CloseSerialPort();
-
-            // We don't need the progress meter anymore
-            progressBar1.Visibility = Visibility.Hidden;
-            gridWholeWindow.IsEnabled = true;
-
-            if (messageIsValid)
+            catch (Exception e1)
             {
-                // Archive the factory configuration data locally
-                string _fileheader = "";
-                _fileheader += "\"" + "Customer Order Number" + "\",";
-                _fileheader += "\"" + "Device Type" + "\",";
-                _fileheader += "\"" + "Wired MAC Address" + "\",";
-                _fileheader += "\"" + "Wireless MAC Address" + "\",";
-                _fileheader += "\"" + "SSID" + "\",";
-                _fileheader += "\"" + "Wireless Security Type" + "\",";
-                _fileheader += "\"" + "Wireless Security Mode" + "\",";
-                _fileheader += "\"" + "Wireless Security Key" + "\",";
-                _fileheader += "\"" + "Radius" + "\",";
-                _fileheader += "\"" + "Radius ID" + "\",";
-                _fileheader += "\"" + "Radius Password" + "\",";
-                _fileheader += "\"" + "Management System Address" + "\",";
-                _fileheader += "\"" + "Part Number" + "\",";
-                _fileheader += "\"" + "Serial Number" + "\"";
-                _fileheader += "\n";
-
-                string _filecontent = "";
-                _filecontent += "\"" + textBlockCustomerOrderNumber.Text + "\",";
-                _filecontent += "\"" + ((fc.protocolVersion == "3" || fc.protocolVersion == "4") ? fc.clockType : fc.sensorType) + "\",";
-                _filecontent += "\"" + fc.wiredMACaddress + "\",";
-                _filecontent += "\"" + fc.wirelessMACaddress + "\",";
-                _filecontent += "\"" + fc.wireless1SSID + "\",";
-                _filecontent += "\"" + fc.wireless1SecurityType + "\",";
-                _filecontent += "\"" + fc.wireless1SecurityMode + "\",";
-                _filecontent += "\"" + fc.wireless1SecurityKey + "\",";
-                _filecontent += "\"" + fc.wireless1SecurityRadius + "\",";
-                _filecontent += "\"" + fc.wireless1SecurityRadiusId + "\",";
-                _filecontent += "\"" + fc.wireless1SecurityRadiusPassword + "\",";
-                _filecontent += "\"" + ((fc.protocolVersion == "3" || fc.protocolVersion == "4") ? fc.mgmtSystemAddress1 : fc.mgmtSystemAddress) + "\",";
-                _filecontent += "\"" + fc.partNumber + "\",";
-                _filecontent += "\"" + fc.serialNumber + "\"";
-                _filecontent += "\n";
-
-                string _target = "c:\\Fenteria Wireless";
-                System.IO.Directory.CreateDirectory(_target);
-
-                if (!System.IO.File.Exists(_target + "\\FactoryConfigLog.csv"))
-                {
-                    // Add a file header
-                    System.IO.File.WriteAllText(_target + "\\FactoryConfigLog.csv", _fileheader);
-                }
-
-                // Add factory config data
-                System.IO.File.AppendAllText(_target + "\\FactoryConfigLog.csv", _filecontent);
-
-                // Report
-                MustangDevice.communicationLog.Text += "The device reported that configuration was performed successfully.\n";
-                labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkGreen;
-                labelProgressBar.Content = "Pass\n" + labelMacAddress.Content;
-                if (isNuvotonClock())
-                {
-                    TextBoxNuvotonSerialNumber.Clear();
-                    TextBoxNuvotonWiFiMAC.Clear();
-                    TextBoxNuvotonSerialNumber.Focus();
-                }
-                else
-                {
-                    textBoxMacAddress.Clear();
-                    textBoxMacAddress.Focus();
-                }
-
-                // 3.x send the new URL settings to Popup window's GUI to be saved
-                if ((fc.protocolVersion == "3") || (fc.protocolVersion == "4"))
-                {
-                    ((Window1)((Window3)Owner).Owner).textBoxServer1IpAddress.Text = fc.mgmtSystemAddress1;
-                    ((Window1)((Window3)Owner).Owner).textBoxServer2IpAddress.Text = fc.mgmtSystemAddress2;
-                }
-
-                rev = true;
-            }
-            else if (messageIsFail)
-            {
-                MustangDevice.communicationLog.Text += "The device reported that configuration FAILED.\n";
-                MessageBox.Show("The device reported that configuration FAILED.", "Status", MessageBoxButton.OK, MessageBoxImage.Stop);
+                // A serial error other than a timeout (e.g. the device is unplugged) fails the
+                // write the same way as a missing acknowledgement.
+                COMPort.CloseSerialPort();
+                gridWholeWindow.IsEnabled = true;
                 labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
                 labelProgressBar.Content = "FAIL";
-                if (isNuvotonClock())
-                {
-                    TextBoxNuvotonSerialNumber.Clear();
-                    TextBoxNuvotonWiFiMAC.Clear();
-                    TextBoxNuvotonSerialNumber.Focus();
-                }
-                else
-                {
-                    textBoxMacAddress.Clear();
-                    textBoxMacAddress.Focus();
-                }
-
-                rev = false;
+                progressBar1.Visibility = Visibility.Hidden;
+                MessageBox.Show("Exception " + e1.ToString() + ".\nOperation terminated!\n", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+                return false;
             }
-            else
-            {
-                MustangDevice.communicationLog.Text += "Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data.\n";
-                MessageBox.Show("Configuration has apparently FAILED, because the device did not respond, or responded with unintelligible data.", "Status", MessageBoxButton.OK, MessageBoxImage.Stop);
-                labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
-                labelProgressBar.Content = "FAIL";
-                if (isNuvotonClock())
-                {
-                    TextBoxNuvotonSerialNumber.Clear();
-                    TextBoxNuvotonWiFiMAC.Clear();
-                    TextBoxNuvotonSerialNumber.Focus();
-                }
-                else
-                {
-                    textBoxMacAddress.Clear();
-                    textBoxMacAddress.Focus();
-                }
-
-                rev = false;
-            }
-
-            return rev;
         }
 
 
@@ -2370,6 +2391,11 @@ namespace LordaTra
                 }
                 catch (Exception)
                 {
+                    COMPort.CloseSerialPort();
+                    progressBar1.Visibility = Visibility.Hidden;
+                    gridWholeWindow.IsEnabled = true;
+                    labelProgressBar.Foreground = System.Windows.Media.Brushes.DarkRed;
+                    labelProgressBar.Content = "FAIL";
                     return false;
                 }
                 progressBar1.Value = (i++ * 100) / requestMessagePackets.Count;
