@@ -15,7 +15,7 @@ namespace LordaTra.Tests
             return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name));
         }
 
-        // J23: the shipped sensor defaults parse completely.
+        // The shipped sensor defaults parse completely.
         [Fact]
         public void SensorDefaultsFileParsesWithoutNonfatalError()
         {
@@ -25,7 +25,7 @@ namespace LordaTra.Tests
             Assert.Equal("T102", fd.sensorType);
         }
 
-        // J23 and J7: the shipped clock defaults parse completely, including the management
+        // The shipped clock defaults parse completely, including the management
         // addresses that the NTP-only check box reads.
         [Fact]
         public void ClockDefaultsFileParsesWithoutNonfatalError()
@@ -41,7 +41,7 @@ namespace LordaTra.Tests
             Assert.Equal(new[] { "1", "11", "-60" }, new[] { fd.dstRule2WeekOfChange, fd.dstRule2MonthOfChange, fd.dstRule2ChangeAmount });
         }
 
-        // J23: a missing optional value is left empty and flagged as non-fatal.
+        // A missing optional value is left empty and flagged as non-fatal.
         [Fact]
         public void MissingOptionalValueIsFlaggedAsNonfatal()
         {
@@ -56,7 +56,7 @@ namespace LordaTra.Tests
             Assert.Equal("", fd.customerOrderNumber);
         }
 
-        // J23: a golden image file whose stored hash is not the hash of its content is refused.
+        // A golden image file whose stored hash is not the hash of its content is refused.
         [Fact]
         public void SignatureCheckRefusesFileWhoseHashDoesNotMatch()
         {

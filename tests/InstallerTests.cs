@@ -7,7 +7,7 @@ namespace LordaTra.Tests
 {
     public class InstallerTests
     {
-        // J1: the installer's own Main hands the usbser.inf beside its exe to pnputil in the form
+        // The installer's own Main hands the usbser.inf beside its exe to pnputil in the form
         // that Vista and 7 know (here the stand-in in stubs/, which copies what it is given into
         // PNPUTIL_STORE), and reports pnputil's failure as its exit code.
         [Fact]

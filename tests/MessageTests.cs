@@ -51,7 +51,7 @@ namespace LordaTra.Tests
         public void MessageLengthToHexAndFromHex()
         {
             Assert.Equal("00003F", MessageLength.ToHex(63));
-            Assert.Equal("00003F", (63L).ToHex());
+            Assert.Equal("00003F", 63L.ToHex());
             Assert.Equal(63L, "00003F".FromHex());
             Assert.Equal(10L, MessageLength.FromHex("A"));
         }

@@ -102,7 +102,7 @@ namespace LordaTra
         //
         public static bool GetSerialPortCTS()
         {
-            return (sPort.CtsHolding);
+            return sPort.CtsHolding;
         }
     };
 }

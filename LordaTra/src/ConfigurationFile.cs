@@ -71,8 +71,8 @@ namespace LordaTra
                 //
                 // Parse the File
                 //
-                WriteConfig xtw = new WriteConfig();
-                XmlParseResultType status = xtw.ParseWriteConfigXML(decryptedText);
+                WriteConfig writeConfig = new WriteConfig();
+                XmlParseResultType status = writeConfig.ParseWriteConfigXML(decryptedText);
                 if (status == XmlParseResultType.Success)
                 {
                     return false;

@@ -15,8 +15,7 @@ namespace LordaTra
             // Check if File Exists First
             if (File.Exists(storagePathFile))
             {
-                string path = File.ReadAllText(storagePathFile);
-                return path;
+                return File.ReadAllText(storagePathFile);
             }
             
             // If Doesnt Exist, Return Empty String

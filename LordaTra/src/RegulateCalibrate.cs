@@ -28,11 +28,11 @@ namespace LordaTra
             regulateCalibrateXMLMessage.AppendChild(regulateCalibrateXMLMessageProtocolVersion);
             // The regulatory domain is sent as a "setting" attribute on an empty element, not as
             // element text.
-            System.Xml.XmlElement regulateCalibrateXMLMessageDeviceLockout = regulateCalibrateXML.CreateElement("RegulatoryDomain");
+            System.Xml.XmlElement regulateCalibrateXMLMessageDeviceRegulatoryDomain = regulateCalibrateXML.CreateElement("RegulatoryDomain");
             System.Xml.XmlAttribute regulateCalibrateXMLMessageDeviceRegulatoryDomainSetting = regulateCalibrateXML.CreateAttribute("setting");
             regulateCalibrateXMLMessageDeviceRegulatoryDomainSetting.Value = this.regulatoryDomain;
-            regulateCalibrateXMLMessageDeviceLockout.Attributes.Append(regulateCalibrateXMLMessageDeviceRegulatoryDomainSetting);
-            regulateCalibrateXMLMessage.AppendChild(regulateCalibrateXMLMessageDeviceLockout);
+            regulateCalibrateXMLMessageDeviceRegulatoryDomain.Attributes.Append(regulateCalibrateXMLMessageDeviceRegulatoryDomainSetting);
+            regulateCalibrateXMLMessage.AppendChild(regulateCalibrateXMLMessageDeviceRegulatoryDomain);
             System.Xml.XmlElement regulateCalibrateXMLMessageDeviceSensorCalibrations = regulateCalibrateXML.CreateElement("SensorCalibrations");
             System.Xml.XmlElement regulateCalibrateXMLMessageDeviceSensorCalibrationsSensorCalibration = regulateCalibrateXML.CreateElement("SensorCalibration");
             System.Xml.XmlAttribute regulateCalibrateXMLMessageDeviceSensorCalibrationsSensor1ChannelSettingChannel = regulateCalibrateXML.CreateAttribute("channel");
@@ -49,7 +49,7 @@ namespace LordaTra
             regulateCalibrateXMLMessageDeviceSensorCalibrationsSensorCalibration2.SetAttribute("value", this.sensor2CalibrationValue);
             regulateCalibrateXMLMessageDeviceSensorCalibrations.AppendChild(regulateCalibrateXMLMessageDeviceSensorCalibrationsSensorCalibration2);
             regulateCalibrateXMLMessage.AppendChild(regulateCalibrateXMLMessageDeviceSensorCalibrations);
-            return (regulateCalibrateXML.OuterXml);
+            return regulateCalibrateXML.OuterXml;
         }
 
         /// <summary>
