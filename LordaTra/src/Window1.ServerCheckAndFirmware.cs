@@ -47,21 +47,21 @@ namespace LordaTra
                 // The request is a single unsegmented message: a hex length prefix covering 7
                 // characters (the 6-character prefix plus the '#' type code), then the '#' type code
                 // itself.
-                string packetCollection = NullL2Transport.NullL2TransportLayer(
+                string packet = NullL2Transport.NullL2TransportLayer(
                     NullL2TransportTypeCodes.UnsegmentedTypeCode,
                     0,
                     MessageLength.ToHex(7) + '#');
-                COMPort.SendSerialPort(packetCollection);
+                COMPort.SendSerialPort(packet);
 
                 //
                 // The first response should be the ACK ('|')
                 //
                 string tempSerialPortResponseString = "";
-                bool continueWaiting = false;
+                bool ackReceived = false;
                 int tries = 0;
 
                 // Wait for and find the serial port response to the message we sent to the device
-                while ((continueWaiting == false) & (tries < 4))
+                while ((ackReceived == false) & (tries < 4))
                 {
                     try
                     {
@@ -69,8 +69,8 @@ namespace LordaTra
                         // Only the first buffered character is tested. If the reply does not start
                         // with '|', more reads are appended but the check still fails, so the loop
                         // ends only when the timeouts run out.
-                        continueWaiting = (tempSerialPortResponseString.Length >= 1) && (tempSerialPortResponseString.ElementAt(0).Equals('|'));
-                        if (continueWaiting)
+                        ackReceived = (tempSerialPortResponseString.Length >= 1) && (tempSerialPortResponseString.ElementAt(0).Equals('|'));
+                        if (ackReceived)
                         {
                             // We already captured the first ACK character, remove it from the front
                             tempSerialPortResponseString = tempSerialPortResponseString.Substring(1);
@@ -83,7 +83,7 @@ namespace LordaTra
                 }
 
                 // If we failed to receive a response from the device
-                if (!continueWaiting)
+                if (!ackReceived)
                 {
                     // Every early exit must close the port and re-enable the window, or the next
                     // command finds the port still open and the UI disabled.
@@ -443,21 +443,21 @@ namespace LordaTra
                 Wait(10);
 
                 // Wait for and find the serial port response to the message we sent to the device
-                bool continueWaiting = false;
+                bool ackReceived = false;
                 tries = 0;
 
                 // Each packet is sent only after the previous one has been acknowledged with '|'.
                 // Up to 25 read timeouts are allowed per packet, because the device may be slow
                 // while it stores firmware.
-                while ((continueWaiting == false) & (tries < 25))
+                while ((ackReceived == false) & (tries < 25))
                 {
                     try
                     {
                         // Text left over from earlier reads stays at the front of the buffer. If
                         // it does not start with '|', this packet's ACK can never be seen.
                         tempSerialPortResponseString += COMPort.ReadSerialPort();
-                        continueWaiting = (tempSerialPortResponseString.Length >= 1) && (tempSerialPortResponseString.ElementAt(0).Equals('|'));
-                        if (continueWaiting)
+                        ackReceived = (tempSerialPortResponseString.Length >= 1) && (tempSerialPortResponseString.ElementAt(0).Equals('|'));
+                        if (ackReceived)
                         {
                             // We already captured the first ACK character, remove it from the front
                             tempSerialPortResponseString = tempSerialPortResponseString.Substring(1);
@@ -470,7 +470,7 @@ namespace LordaTra
                 }
 
                 // If we failed to receive a response from the device
-                if (!continueWaiting)
+                if (!ackReceived)
                 {
                     COMPort.CloseSerialPort();
                     labelProgressBar2.Visibility = Visibility.Hidden;

@@ -114,10 +114,10 @@ namespace LordaTra
             // The CRC covers the CA certificate, the client certificate and the private key,
             // joined in that order. The message below sends them in the same order, so both must
             // change together.
-            ulong caCrc32 = CRC.calculateCRC32(all);
+            ulong crc32 = CRC.calculateCRC32(all);
 
             // Calculate CRC-32 value
-            string checksumString = string.Format("{0:X8}", caCrc32);
+            string checksumString = string.Format("{0:X8}", crc32);
             // The CRC goes out least significant byte first. A CRC of 0x1A2B3C4D gives the bytes
             // 0x4D, 0x3C, 0x2B, 0x1A.
             byte[] certsCRC = new byte[4];
@@ -144,7 +144,7 @@ namespace LordaTra
                 // Convert.ToChar turns each byte into one char with the same code, 0 to 255. No
                 // separate length is sent for the private key; only the total and the two certificate
                 // lengths are.
-                string xxx = ')'.ToString() 
+                string request = ')'.ToString() 
                     + MessageLength.ToHex(cafi.Length)
                     + MessageLength.ToHex(clfi.Length)
                     + new string(certsCRC.Select(Convert.ToChar).ToArray())
@@ -154,10 +154,10 @@ namespace LordaTra
                 // The added 6 makes the total cover a six-character length field, the same layout the
                 // reply is parsed with below. For example, a 1000-character body gets a prefix giving
                 // 1006.
-                xxx = MessageLength.ToHex(6 + xxx.Length) + xxx;
+                request = MessageLength.ToHex(6 + request.Length) + request;
 
 
-                List<string> packets = NullL2Transport.CreatePackets(xxx.ToString());
+                List<string> packets = NullL2Transport.CreatePackets(request.ToString());
 
                 // The whole window is disabled while sending. Every exit below, the early return
                 // on a missing acknowledgement, the normal end and a serial error, must close the
@@ -261,7 +261,7 @@ namespace LordaTra
                         actualResponse = actualResponse + responseStr.Substring(4, 59);
                         if (responseStr.Length > 63)
                         {
-                            responseStr = responseStr.Substring(63); // "|" + 62 bytes of data => "|" + 59 bytes payload + 2 bytes CRC + "\0\0"
+                            responseStr = responseStr.Substring(63);
                         }
                         else
                         {

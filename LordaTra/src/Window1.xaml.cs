@@ -465,14 +465,14 @@ namespace LordaTra
                 xml.dstEndDay = dr["DstEndDay"].ToString();
                 xml.dstEndHour = dr["DstEndHour"].ToString();
                 xml.dstEndChangeAmountMinutes = (Convert.ToInt32(dr["DstEndChangeAmountSeconds"]) / 60).ToString("+0;-0;0");
-                int gmtOffsetMinutes, gmtOffsetPartial1;
+                int gmtOffsetMinutes, gmtOffsetHours;
                 gmtOffsetMinutes = Convert.ToInt32(dr["GMTOffsetSeconds"]) / 60;
-                gmtOffsetPartial1 = gmtOffsetMinutes / 60;
+                gmtOffsetHours = gmtOffsetMinutes / 60;
                 // Build the offset as signed hours and unsigned minutes. For example, -18000 s
                 // gives -300 min and "-05:00". -12600 s gives -210 min, which is -3 hours with a
                 // remainder of -30, so the result is "-03:30". Zero has no section of its own in
                 // "+00;-00", so it becomes "+00:00".
-                xml.gmtOffset = gmtOffsetPartial1.ToString("+00;-00")+":"+Math.Abs(gmtOffsetMinutes % 60).ToString("00");
+                xml.gmtOffset = gmtOffsetHours.ToString("+00;-00")+":"+Math.Abs(gmtOffsetMinutes % 60).ToString("00");
                 if (radioButtonSchedule.IsChecked == true)
                 {
                     xml.dailyCheckInInterval = "1";
@@ -647,7 +647,7 @@ namespace LordaTra
                 //
                 // 'U' + sizeof(Typecode.QueryBasics)
                 //
-                string data = NullL2Transport.NullL2TransportLayer(NullL2TransportTypeCodes.UnsegmentedTypeCode, 0, (7L).ToHex() + 'U');
+                string data = NullL2Transport.NullL2TransportLayer(NullL2TransportTypeCodes.UnsegmentedTypeCode, 0, 7L.ToHex() + 'U');
                 try
                 {
                     COMPort.SendSerialPort(data);
