@@ -21,7 +21,7 @@ namespace LordaTra
             // match the captions set below exactly; any other caption throws.
             if (buttonExpandCollapseLog.Content.ToString().Equals("Expand", System.StringComparison.Ordinal))
             {
-                buttonExpandCollapseLog.Content = ("Collapse");
+                buttonExpandCollapseLog.Content = "Collapse";
                 CustomWidth = 1400;
                 columnDefinition1.Width = new GridLength(1, GridUnitType.Star);
 
@@ -34,7 +34,7 @@ namespace LordaTra
             }
             else if (buttonExpandCollapseLog.Content.ToString().Equals("Collapse", System.StringComparison.Ordinal))
             {
-                buttonExpandCollapseLog.Content = ("Expand");
+                buttonExpandCollapseLog.Content = "Expand";
                 CustomWidth = 700;
                 // A zero-star width collapses column 1 so that the narrower 700-wide window shows
                 // only the settings.
