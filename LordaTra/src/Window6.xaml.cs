@@ -74,8 +74,8 @@ namespace LordaTra
 
             // Move the window just enough to the right of the Communication menu
             WindowStartupLocation = WindowStartupLocation.Manual;
-            this.Left = Owner.Left + (20);
-            this.Top = Owner.Top + (20);
+            this.Left = Owner.Left + 20;
+            this.Top = Owner.Top + 20;
 
             // Update the GUI
             windowFactoryConfiguration_AdjustGui(MustangDevice.currentMustangFamily);
@@ -1500,7 +1500,7 @@ namespace LordaTra
             MustangDevice.ReportMethodEntry();
 
             // We got through everything
-            Boolean rev = false;
+            Boolean ret = false;
 
             if (!ConnectIfNeeded())
             {
@@ -1520,15 +1520,15 @@ namespace LordaTra
                     textBoxMacAddress.Focus();
                 }
                 MessageBox.Show("Could not connect to device!\n\nPlease verify that device is connected, and try again.", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
-                rev = false;
-                return rev;
+                ret = false;
+                return ret;
             }
 
             if (("4" == MustangDevice.currentXmlProtocolVersion) && !isNuvotonClock())
             {
                 MessageBox.Show("Please choose a valid Device Type for the currently connected device.", "Status", MessageBoxButton.OK, MessageBoxImage.Stop);
-                rev = false;
-                return rev;
+                ret = false;
+                return ret;
             }
 
             COMPort.OpenSerialPort(COMPort.activeComPort);
@@ -1976,7 +1976,7 @@ namespace LordaTra
                         ((Window1)((Window3)Owner).Owner).textBoxServer2IpAddress.Text = fc.mgmtSystemAddress2;
                     }
 
-                    rev = true;
+                    ret = true;
                 }
                 else if (messageIsFail)
                 {
@@ -1996,7 +1996,7 @@ namespace LordaTra
                         textBoxMacAddress.Focus();
                     }
 
-                    rev = false;
+                    ret = false;
                 }
                 else
                 {
@@ -2016,10 +2016,10 @@ namespace LordaTra
                         textBoxMacAddress.Focus();
                     }
 
-                    rev = false;
+                    ret = false;
                 }
 
-                return rev;
+                return ret;
             }
             catch (Exception e1)
             {
@@ -2036,7 +2036,7 @@ namespace LordaTra
         }
 
 
-        // this function allows a wait while a delay is counted down, but defined not by time, but in relation to where we are in connection b/w GUI and device.
+        // this function allows a wait while a delay (interval, in milliseconds) is counted down.
         static void Wait(int interval)
         {
             ExecuteWait(() =>
@@ -2140,7 +2140,7 @@ namespace LordaTra
             // Create a Null L2 Transport with a Type of 0x55
             string dataBucket = "";
 
-            for (int whole = 0; whole < 2; whole++)
+            for (int attempt = 0; attempt < 2; attempt++)
             {
                 int timeout = 0;
                 bool hasByte = false;
@@ -3003,7 +3003,7 @@ namespace LordaTra
                 return false;
             }
 
-            // Copy info from _manifest (version) into the variable _manifestList based on the file names
+            // Copy info from _manifest (category) into goldenArchiveMetadataList based on the file names
             bool isFilePresentInCommsProcessor = false;
             bool isFilePresentInViewProcessor = false;
             bool isFilePresentInWirelessModule = false;
