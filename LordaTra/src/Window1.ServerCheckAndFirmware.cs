@@ -23,7 +23,7 @@ using SharpCompress;
 
 namespace LordaTra
 {
-    public partial class Window1 : Window, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    public partial class Window1 : Window, INotifyPropertyChanged
     {
         void TestServer()
         {

@@ -157,7 +157,7 @@ namespace LordaTra
                 request = MessageLength.ToHex(6 + request.Length) + request;
 
 
-                List<string> packets = NullL2Transport.CreatePackets(request.ToString());
+                List<string> packets = NullL2Transport.CreatePackets(request);
 
                 // The whole window is disabled while sending. Every exit below, the early return
                 // on a missing acknowledgement, the normal end and a serial error, must close the

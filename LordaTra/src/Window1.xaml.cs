@@ -78,7 +78,7 @@ namespace LordaTra
                 foreach (string data in packetArray)
                 {
                     // Skip the 4-character transport header so the log shows only payload text.
-                    textBoxCommunicationLog.Text += data.ToString().Substring(4);
+                    textBoxCommunicationLog.Text += data.Substring(4);
                     COMPort.SendSerialPort(data);
                     // Progress is the share of packets sent so far. For example, with 8 packets the
                     // bar steps 12, 25, 37 and so on up to 100.
