@@ -20,9 +20,9 @@ namespace LordaTra
     //  every byte of 0x80 and above into '?', so the type code and the check are 7-bit characters.
     public static class NullL2Transport
     {
-        private const int headerLength = 4;
-        private const int payloadLength = 59;
-        private const int frameLength = headerLength + payloadLength;
+        internal const int headerLength = 4;
+        internal const int payloadLength = 59;
+        internal const int frameLength = headerLength + payloadLength;
 
         // Builds one frame
         public static string NullL2TransportLayer(NullL2TransportTypeCodes typeCode, int sequence, string payload)

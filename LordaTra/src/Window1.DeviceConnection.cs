@@ -202,10 +202,10 @@ namespace LordaTra
                     {
                         // Ack the packet with '|' so the device sends the next one.
                         COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
-                        message += resonse.Substring(4, 59);
-                        if (resonse.Length > 63)
+                        message += resonse.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                        if (resonse.Length > NullL2Transport.frameLength)
                         {
-                            resonse = resonse.Substring(63);
+                            resonse = resonse.Substring(NullL2Transport.frameLength);
                         }
                         else
                         {

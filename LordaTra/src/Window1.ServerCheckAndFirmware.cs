@@ -147,12 +147,12 @@ namespace LordaTra
                         COMPort.SendSerialPort(Encoding.ASCII.GetString(new Byte[] { 0x7C }));
 
                         // Remove the extraneous pieces of the data packet, and keep just the body.
-                        tempMessageString += tempSerialPortResponseString.Substring(4, 59);
+                        tempMessageString += tempSerialPortResponseString.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
                         // Anything past 63 characters already belongs to the next packet, so it is
                         // kept as the start of the next read instead of being dropped.
-                        if (tempSerialPortResponseString.Length > 63)
+                        if (tempSerialPortResponseString.Length > NullL2Transport.frameLength)
                         {
-                            tempSerialPortResponseString = tempSerialPortResponseString.Substring(63);
+                            tempSerialPortResponseString = tempSerialPortResponseString.Substring(NullL2Transport.frameLength);
                         }
                         else
                         {
@@ -528,10 +528,10 @@ namespace LordaTra
                     COMPort.SendSerialPort(Encoding.ASCII.GetString(new Byte[] { 0x7C }));
 
                     // Remove the extraneous pieces of the data packet, and keep just the body.
-                    tempMessageString += tempSerialPortResponseString.Substring(4, 59);
-                    if (tempSerialPortResponseString.Length > 63)
+                    tempMessageString += tempSerialPortResponseString.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                    if (tempSerialPortResponseString.Length > NullL2Transport.frameLength)
                     {
-                        tempSerialPortResponseString = tempSerialPortResponseString.Substring(63);
+                        tempSerialPortResponseString = tempSerialPortResponseString.Substring(NullL2Transport.frameLength);
                     }
                     else
                     {

@@ -258,10 +258,10 @@ namespace LordaTra
                         // Each frame is taken as 63 characters. Characters 4 to 62, the 59 payload
                         // characters, are appended here. Anything past 63 characters is kept as the
                         // start of the next frame.
-                        actualResponse = actualResponse + responseStr.Substring(4, 59);
-                        if (responseStr.Length > 63)
+                        actualResponse = actualResponse + responseStr.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                        if (responseStr.Length > NullL2Transport.frameLength)
                         {
-                            responseStr = responseStr.Substring(63);
+                            responseStr = responseStr.Substring(NullL2Transport.frameLength);
                         }
                         else
                         {

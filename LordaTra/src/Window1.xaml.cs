@@ -159,12 +159,12 @@ namespace LordaTra
                         // Each received packet is a 4-character transport header plus 59 payload
                         // characters, 63 in all. Only the payload is appended to the reassembled
                         // message.
-                        message += resonse.Substring(4, 59);
+                        message += resonse.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
                         // Anything beyond the 63 characters just consumed belongs to the next packet,
                         // so it is kept instead of being dropped.
-                        if (resonse.Length > 63)
+                        if (resonse.Length > NullL2Transport.frameLength)
                         {
-                            resonse = resonse.Substring(63);
+                            resonse = resonse.Substring(NullL2Transport.frameLength);
                         }
                         else
                         {
@@ -713,10 +713,10 @@ namespace LordaTra
                         if (messageReady)
                         {
                             COMPort.SendSerialPort(Encoding.ASCII.GetString(new byte[] { 124 }));
-                            receivedMsg += message.Substring(4, 59);
-                            if (message.Length > 63)
+                            receivedMsg += message.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                            if (message.Length > NullL2Transport.frameLength)
                             {
-                                message = message.Substring(63);
+                                message = message.Substring(NullL2Transport.frameLength);
                             }
                             else
                             {

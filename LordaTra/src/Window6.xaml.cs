@@ -1872,10 +1872,10 @@ namespace LordaTra
                         COMPort.SendSerialPort(System.Text.Encoding.ASCII.GetString(new byte[1] { (byte)'|' }));
 
                         // Add this Transport packet to the composite packet
-                        outBucket += inBucket.Substring(4, 59);
-                        if (inBucket.Length > 63)
+                        outBucket += inBucket.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                        if (inBucket.Length > NullL2Transport.frameLength)
                         {
-                            inBucket = inBucket.Substring(63);
+                            inBucket = inBucket.Substring(NullL2Transport.frameLength);
                         }
                         else
                         {
@@ -2242,10 +2242,10 @@ namespace LordaTra
                             COMPort.SendSerialPort(System.Text.Encoding.ASCII.GetString(new byte[1] { (byte)'|' }));
 
                             // Add this Transport packet to the composite packet
-                            outBucket += dataBucket.Substring(4, 59);
-                            if (dataBucket.Length > 63)
+                            outBucket += dataBucket.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                            if (dataBucket.Length > NullL2Transport.frameLength)
                             {
-                                dataBucket = dataBucket.Substring(63);
+                                dataBucket = dataBucket.Substring(NullL2Transport.frameLength);
                             }
                             else
                             {
@@ -2481,10 +2481,10 @@ namespace LordaTra
                     COMPort.SendSerialPort(System.Text.Encoding.ASCII.GetString(new byte[1] { (byte)'|' }));
 
                     // Add this Transport packet to the composite packet
-                    outBucket += inBucket.Substring(4, 59);
-                    if (inBucket.Length > 63)
+                    outBucket += inBucket.Substring(NullL2Transport.headerLength, NullL2Transport.payloadLength);
+                    if (inBucket.Length > NullL2Transport.frameLength)
                     {
-                        inBucket = inBucket.Substring(63);
+                        inBucket = inBucket.Substring(NullL2Transport.frameLength);
                     }
                     else
                     {
