@@ -12,8 +12,8 @@ namespace LordaTra
     /// </summary>
     public static class EccDigitalSignature
     {
-        private const int hashLength = 32;
-        private const int signatureLength = 64;
+        internal const int hashLength = 32;
+        internal const int signatureLength = 64;
 
         // The public key (P-256 point X, Y) that golden image signatures are checked against.
         // This is a generated key that stands in for the maker's signing key, which is not part of

@@ -2959,7 +2959,7 @@ namespace LordaTra
                 byte[] _rawData = System.IO.File.ReadAllBytes(sourcePathFile);
 
                 // trim off things on the end (the hash and signature at the end of the file were appended, so strip them off for the ability to include them in the process when this was firest built).
-                _filecontent = Encoding.UTF8.GetString(_rawData, 0, _rawData.Length - (32 + 64));
+                _filecontent = Encoding.UTF8.GetString(_rawData, 0, _rawData.Length - (EccDigitalSignature.hashLength + EccDigitalSignature.signatureLength));
             }
             catch
             {
